@@ -1,0 +1,86 @@
+using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
+using Bralerio.Shared.VMGold.MF;
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared.Report;
+
+namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
+{
+    /// <summary>
+    /// Fetches the exception report data and returns it unchanged as the single "MainReport" table
+    /// source.
+    /// </summary>
+    public class ExceptionReportBL
+    {
+        #region MEMBERS
+
+        private DataLib dataLibrary = null;
+
+        #endregion
+
+        #region CONSTRUCTORS
+
+        public ExceptionReportBL(DataLib dataLib)
+        {
+            dataLibrary = dataLib;
+        }
+
+        #endregion
+
+        #region METHODS
+
+        public DataMembers ProcessData(ProcessParameters parameters)
+        {
+            DataMembers dataMembers = null;
+            DataMember dataMember = null;
+
+            System.Data.DataSet ds = null;
+            IProcessReportData iProcessReportData = null;
+            try
+            {
+                // A new DAL is built on every call, so one instance can run several reports
+                // without keeping any state.
+                iProcessReportData = CreateDALInstance();
+                ds = iProcessReportData.ProcessReportData(parameters);
+
+                dataMembers = new DataMembers();
+                dataMember = new DataMember();
+                dataMember.DataSource = ds;
+                dataMember.ReportName = "MainReport";
+                dataMember.ReportObjectType = ReportObjectType.DataTable;
+                dataMembers.Add(dataMember);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                iProcessReportData = null;
+            }
+            return dataMembers;
+        }
+
+        /// <summary>
+        /// Gets the exception report DAL from a factory that is built afresh and dropped after the
+        /// call.
+        /// </summary>
+        private IProcessReportData CreateDALInstance()
+        {
+            MFREOfficeDALFactory iDS;
+            try
+            {
+                iDS = new MFREOfficeDALFactory(dataLibrary);
+                return iDS.GetMFREOfficeDAL(REOffice.EXCEPTIONREPORT);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                iDS = null;
+            }
+        }
+        #endregion  
+    }
+}

@@ -1,0 +1,100 @@
+#region USING DIRECTIVES
+
+using System;
+using System.Data;
+
+using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
+using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF;
+
+
+using Bralerio.Shared.VMGold.MF;
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared.Report;
+
+using eff = Bralerio.AppServices.Exception;
+#endregion
+
+namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
+{
+    /// <summary>
+    /// Fetches the premium deposit register data and returns it as the single "MainReport" table
+    /// source.
+    /// </summary>
+    public class PremiumDepositRegisterBLMI
+    {
+        #region MEMBERS
+
+        private DataLib dataLibrary = null;
+        IProcessReportData iProcessReportData = null;
+
+        #endregion
+
+        #region CONSTRUCTORS
+
+        public PremiumDepositRegisterBLMI()
+        {
+        }
+
+        public PremiumDepositRegisterBLMI(DataLib dataLib)
+        {
+            dataLibrary = dataLib;
+        }
+
+        #endregion
+
+        #region METHODS
+
+        public DataMembers ProcessData(ProcessParameters parameters)
+        {
+            DataMembers dataMembers = null;
+            DataMember dataMember = null;
+
+            DataSet ds = null;
+            try
+            {
+                CreateDALInstance();
+                ds = iProcessReportData.ProcessReportData(parameters);
+                dataMembers = new DataMembers();
+                dataMember = new DataMember();
+                dataMember.DataSource = ds;
+                dataMember.ReportName = "MainReport";
+                dataMember.ReportObjectType = ReportObjectType.DataTable;
+                dataMembers.Add(dataMember);
+            }
+            catch (eff.Exception err)
+            {
+                throw err;
+            }
+            catch (System.Exception e)
+            {
+                throw new eff.Exception("SYSTEM EXCEPTION occured in Bralerio.AppServices.BusinessLogic.VMGold.MI.PremiumDepositRegisterBL.ProcessData() "
+                                        + e.Message, e);
+            }
+            return dataMembers;
+        }
+
+        private void CreateDALInstance()
+        {
+            try
+            {
+                // The DAL is made once per instance and reused on later calls.
+                if (iProcessReportData == null)
+                {
+                    iProcessReportData = MIReOfficeDALFactory.GetMIREOfficeDAL(dataLibrary, MIREOffice.PREMIUM_DEPOSIT_REGISTER_MI);
+                }
+            }
+            catch (eff.Exception err)
+            {
+                throw err;
+            }
+            catch (System.Exception e)
+            {
+                throw new eff.Exception("SYSTEM EXCEPTION occured in Bralerio.AppServices.BusinessLogic.VMGold.MI.PremiumDepositRegisterBL.ProcessData() "
+                                        + e.Message, e);
+            }
+        }
+
+
+        #endregion
+    }
+}

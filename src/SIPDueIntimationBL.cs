@@ -1,0 +1,521 @@
+using System;
+using System.Data;
+using System.Linq;
+using Bralerio.Shared.VMGold.MF.DataAccess;
+using Bralerio.Shared.Report;
+using Bralerio.Shared.Common;
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared.VMGold.MF.Common;
+using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
+using Bralerio.Shared.VMGold.MF;
+using Bralerio.AppServices.BusinessLogic.VMGold.MF;
+
+namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
+{
+    /// <summary>
+    /// Business logic for the systematic investment plan due-date report; reshapes the data-access
+    /// result into grouped rows with header and total lines before handing it to the report.
+    /// </summary>
+    public class SIPDueIntimationBL
+    {
+        private DataLib dataLibrary = null;
+
+        public SIPDueIntimationBL(DataLib dataLib)
+        {
+            dataLibrary = dataLib;
+        }
+
+        /// <summary>
+        /// Returns an empty collection when the source table has no rows, so callers get no report
+        /// member rather than an empty report.
+        /// </summary>
+        public DataMembers ProcessData(ProcessParameters parameters)
+        {
+            CommonLibBL objCommonLibBL = null;
+            DataMember itemDataMember = new DataMember();
+            DataMembers cliDataMbrs = new DataMembers();
+            DataSet dsSIPDueIntimation = null;
+            IProcessReportData objIProcessReportData = null;
+            ProcessParameter prcparam = null;
+            string CurrDate = "";
+            DataTable dt1 = null;
+            DataRow add1 = null;
+            DataTable dtSIPDueIntimation = new DataTable();
+
+
+            // prcparam is never assigned before this test, so the parameterless CommonLibBL
+            // constructor is the one that runs here.
+            if (prcparam != null)
+            {
+                objCommonLibBL = new CommonLibBL(Convert.ToString(prcparam.Value), dataLibrary);
+            }
+            else
+            {
+                objCommonLibBL = new CommonLibBL(dataLibrary);
+            }
+            try
+            {
+                objIProcessReportData = CreateDALInstance();
+                dsSIPDueIntimation = objIProcessReportData.ProcessReportData(parameters);
+
+
+
+                // Assumes the data access layer always returns a table with this exact name; a
+                // missing table throws here.
+                if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Count > 0)
+                {
+                    dtSIPDueIntimation = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"];
+
+                    // Grouping rows are added only for on-screen CRM output; PDF or Excel
+                    // requests, or requests without both flags, get the rows exactly as fetched.
+                    if (parameters.Item("IsCRM") != null && parameters.Item("IsPDFOrExcel") != null && !(Convert.ToBoolean(parameters.Item("IsPDFOrExcel").Value)))
+                    {
+                        // Values 0 and 1 share the investor grouping; 2 groups by due date and 3
+                        // by fund house, and any other value leaves the rows ungrouped.
+                        if (Convert.ToInt32(parameters.Item("isInvestorWise").Value) == 0 || Convert.ToInt32(parameters.Item("isInvestorWise").Value) == 1)
+                        {
+                            // One distinct GrouCode and MembID pair per header row, so a member
+                            // appearing under two groups gets a header in each.
+                            dt1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "GrouCode", "MembID");
+
+                            foreach (DataRow dr in dt1.Rows)
+                            {
+                                add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+
+                                add1["MembID"] = dr["MembID"];
+                                add1["GrouCode"] = dr["GrouCode"];
+                                // Sequence 1 marks detail rows, 0 the header and 2 the total; the
+                                // later sort relies on these values to place the header before the
+                                // details and the total after them. Indexing [0] throws if a
+                                // member has no Sequence 1 row.
+                                add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
+
+                                add1["GrouID"] = 0;
+                                add1["SIPID"] = 0;
+                                // The header shows the member name followed by the group code in
+                                // brackets, for example "Name(G01)".
+                                add1["MemberName"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MemberName"]) + "(" + Convert.ToString(dr["GrouCode"]) + ")";
+                                add1["Sequence"] = 0;
+                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+
+
+                                // A total row is added only when a member has two or more detail
+                                // rows; a single plan gets a header but no total.
+                                if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1").Length > 1)
+                                {
+                                    add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                    add1["GrouID"] = 0;
+                                    add1["MembID"] = dr["MembID"];
+                                    add1["GrouCode"] = dr["GrouCode"];
+                                    add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
+                                    add1["SIPID"] = 0;
+                                    add1["MemberName"] = "Total";
+                                    // The sum is filtered by MembID alone, so it runs after the
+                                    // header row is added; that row leaves SIPAmount unset, and
+                                    // SUM skips null values.
+                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "MembID=" + dr["MembID"]);
+                                    // The count is taken from Sequence 1 rows only, so header and
+                                    // total rows added earlier are not counted. It goes into the
+                                    // StarDate column so the report shows it there.
+                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1").Length;
+                                    add1["Sequence"] = 2;
+                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                }
+                            }
+
+                            // Ordering by Sequence inside each member keeps header, details and
+                            // total together. CopyToDataTable builds a new table, which replaces
+                            // the original further down.
+                            dtSIPDueIntimation = (from t in dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].AsEnumerable()
+                                                 orderby t.Field<string>("GrouCode"), t.Field<Int16?>("MembInde"), t.Field<int>("Sequence"),t.Field<string>("AMCFundName"), t.Field<string>("FoliNumb"),t.Field<DateTime?>("SIPDueOn") ascending
+                                                 select t).CopyToDataTable();
+                        }
+                        else if (Convert.ToInt32(parameters.Item("isInvestorWise").Value) == 2)
+                        {
+
+                            dt1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "SIPDueOn");
+
+                            foreach (DataRow dr in dt1.Rows)
+                            {
+                                // The display date string for this due date is taken from its
+                                // first detail row; the date-wise lookups below match on that
+                                // string.
+                                CurrDate = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueOn='" + dr["SIPDueOn"] + "'")[0]["SIPDueDate"]);
+                                add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+
+                                // MembID is taken from any row with this date, including header
+                                // rows already added, and it only fills a column the report needs.
+                                add1["MembID"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "'")[0]["MembID"];
+                                add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["GrouCode"];
+                                add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["MembInde"];
+                                add1["GrouID"] = 0;
+                                add1["SIPID"] = 0;
+                                add1["SIPDueOn"] = dr["SIPDueOn"];
+                                add1["SIPDueDate"] = CurrDate;
+                                add1["Sequence"] = 0;
+                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+
+                                // The total row is added only for dates with more than one detail
+                                // row.
+                                if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueOn='" + dr["SIPDueOn"] + "' AND Sequence=1").Length > 1)
+                                {
+                                    add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                    add1["GrouID"] = 0;
+                                    // MembID is set to 0 so the total row is not tied to any one
+                                    // member.
+                                    add1["MembID"] = 0;
+                                    add1["SIPID"] = 0;
+
+                                    add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["GrouCode"];
+                                    add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["MembInde"];
+                                    add1["SIPDueOn"] = dr["SIPDueOn"];
+                                    add1["MemberName"] = "Total";
+                                    // Sums every row whose display date matches. The header just
+                                    // added has no SIPAmount, so only the detail amounts count.
+                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "SIPDueDate='" + CurrDate + "'");
+                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1").Length;
+                                    add1["Sequence"] = 2;
+                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                }
+                            }
+
+                            // Sorting first by the DateTime due date and then by Sequence keeps
+                            // each date's header, details and total together, whatever the display
+                            // string says.
+                            dtSIPDueIntimation = (from t in dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].AsEnumerable()
+                                                  orderby t.Field<DateTime>("SIPDueOn"), t.Field<int>("Sequence"), t.Field<string>("GrouCode"), t.Field<Int16?>("MembInde"), t.Field<string>("AMCFundName") ascending
+                                                  select t).CopyToDataTable();
+
+                        }
+                        else if (Convert.ToInt32(parameters.Item("isInvestorWise").Value) == 3)
+                        {
+                            // One pass per distinct fund house (AMCID).
+                            dt1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "AMCID");
+
+                            foreach (DataRow dr in dt1.Rows)
+                            {
+                                add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+
+                                // Fills the key columns for the header from the fund house's first
+                                // row, using the first detail row for group code and member index.
+                                add1["MembID"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["MembID"];
+                                add1["GrouID"] = 0;
+                                add1["SIPID"] = 0;
+                                add1["AMC"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["AMC"]);
+                                add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["GrouCode"];
+                                add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["MembInde"];
+                                add1["Sequence"] = 0;
+                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+
+                                // Unlike the other groupings, this count includes the header row
+                                // just added, so a fund house with only one detail row still gets
+                                // a total row.
+                                if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"]).Length > 1)
+                                {
+                                    add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                    add1["GrouID"] = 0;
+                                    add1["MembID"] = 0;
+                                    add1["SIPID"] = 0;
+
+                                    add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["GrouCode"];
+                                    add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["MembInde"];
+                                    add1["AMC"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["AMC"]);
+                                    add1["MemberName"] = "Total";
+                                    // Filters only on AMCID; the header row has no SIPAmount, so
+                                    // the sum is still just the detail amounts.
+                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "AMCID=" + dr["AMCID"]);
+                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1").Length;
+                                    add1["Sequence"] = 2;
+                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                }
+                            }
+
+                            // Sorted by fund house name first, so two AMCIDs with the same name
+                            // would have their rows mixed together.
+                            dtSIPDueIntimation = (from t in dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].AsEnumerable()
+                                                  orderby t.Field<string>("AMC"), t.Field<int>("Sequence"), t.Field<string>("GrouCode"), t.Field<Int16?>("MembInde"),t.Field<DateTime?>("SIPDueOn"),t.Field<string>("Fund") ascending
+                                                  select t).CopyToDataTable();
+
+                        }
+
+
+                    }
+
+                    // The rebuilt table is swapped in under the original name because the report
+                    // binds to "RESIPDueIntimationTable". Without grouping, this removes and
+                    // re-adds the same table.
+                    dtSIPDueIntimation.TableName = "RESIPDueIntimationTable";
+                    dsSIPDueIntimation.Tables.Remove("RESIPDueIntimationTable");
+                    dsSIPDueIntimation.Tables.Add(dtSIPDueIntimation);
+
+                    itemDataMember.DataSource = dsSIPDueIntimation;
+                    itemDataMember.ReportName = "MainReport";
+                    itemDataMember.ReportObjectType = ReportObjectType.Report;
+                    cliDataMbrs.Add(itemDataMember);
+                }
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                // The DataSet is disposed even though it has been handed to the report member; if
+                // the fetch itself failed and left it null, this line throws instead.
+                dsSIPDueIntimation.Dispose();
+                objIProcessReportData = null;
+            }
+            return cliDataMbrs;
+        }
+
+
+        /// <summary>
+        /// Gets the data access object that the factory returns for the due-date report.
+        /// </summary>
+        private IProcessReportData CreateDALInstance()
+        {
+            MFREOfficeDALFactory objMFREOfficeDALFactory = null;
+            try
+            {
+                objMFREOfficeDALFactory = new MFREOfficeDALFactory(this.dataLibrary);
+                return objMFREOfficeDALFactory.GetMFREOfficeDAL(REOffice.SIPDUE);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                objMFREOfficeDALFactory = null;
+            }
+        }
+
+        /// <summary>
+        /// Total dividend, rounded, for units still held in one folio and fund up to the plan end
+        /// date. Reinvested and payout dividends are both added in.
+        /// </summary>
+        private double GetDividend(int foliID, int fundID, DateTime sipEndDate)
+        {
+            CommonLibBL objCommonLibBL = null;
+            DataSet dsResult = null;
+            DataTable dttransaction = null;
+            DataTable dtDividend = null;
+            DataTable diifereCloned = null;
+            Decimal DebitUnits = 0;
+            bool addRow = false;
+            bool toNeedReduceUnits = false;
+            DataRow drDividend = null;
+            int foliePrev = 0, fundPrev = 0;
+            DataRow[] selRows;
+            decimal dvdncompl, divdamt, mulbalunt, blncunts, outdvdn, totdividnd = 0, dbtddiounts = 0, ttltotdividnd = 0;
+            DataRow[] fltRows;
+            double GrandTotal = 0;
+
+            try
+            {
+                objCommonLibBL = new CommonLibBL(this.dataLibrary);
+                dsResult = objCommonLibBL.GetInwardOutwardTransForActiveSIP(foliID, fundID, sipEndDate);
+                dttransaction = dsResult.Tables[0];
+                dtDividend = dsResult.Tables[1];
+
+                #region Transaction Data Clone and its Results
+                // Copies the transaction table's columns and adds two dividend columns; only rows
+                // that still hold units are copied into it.
+                diifereCloned = dttransaction.Clone();
+                diifereCloned.Columns.Add("DiviRE", typeof(double));
+                diifereCloned.Columns.Add("DiviPayout", typeof(double));
+
+                foreach (DataRow dr in dttransaction.Rows)
+                {
+                    drDividend = null;
+                    // The redeemed-unit pool is reset whenever the folio or fund changes. This
+                    // assumes transactions come grouped by folio and fund in date order, oldest
+                    // first.
+                    if (foliePrev != Convert.ToInt32(dr["FoliID"]) || !(fundPrev == Convert.ToInt32(dr["FundID"])))
+                    {
+                        foliePrev = Convert.ToInt32(dr["FoliID"]);
+                        fundPrev = Convert.ToInt32(dr["FundID"]);
+                        if (dtDividend.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"]).Length > 0)
+                        {
+                            // Outflow units are summed and taken as an absolute value, then used
+                            // up against inflows oldest first. For example, 150 redeemed units
+                            // against inflows of 100 and 80 drop the first entirely and leave 30
+                            // units of the second.
+                            DebitUnits = Math.Abs(Convert.ToDecimal(dtDividend.Compute("SUM(BalanceUnits)", "FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"])));
+                        }
+                        else
+                        {
+                            DebitUnits = 0;
+                        }
+                    }
+                    if (DebitUnits > 0)
+                    {
+                        if (Convert.ToDecimal(dr["BalanceUnits"]) <= DebitUnits)
+                        {
+                            DebitUnits = DebitUnits - Convert.ToDecimal(dr["BalanceUnits"]);
+                            addRow = false;
+                            toNeedReduceUnits = true;
+                        }
+                        else
+                        {
+                            // Changes the source row in place, so later reads of
+                            // dr["BalanceUnits"] see only the units that remain.
+                            dr["BalanceUnits"] = Convert.ToDecimal(dr["BalanceUnits"]) - DebitUnits;
+                            DebitUnits = 0;
+                            drDividend = diifereCloned.NewRow();
+                            drDividend = AddNewRowValues(dr, drDividend);
+                            addRow = true;
+                            toNeedReduceUnits = true;
+                        }
+                    }
+                    else
+                    {
+                        drDividend = diifereCloned.NewRow();
+                        drDividend = AddNewRowValues(dr, drDividend);
+                        addRow = true;
+                        toNeedReduceUnits = false;
+                    }
+                    if (addRow)
+                    {
+                        drDividend["BalanceUnits"] = dr["BalanceUnits"];
+                        if (toNeedReduceUnits)
+                        {
+                            // When units have been reduced, the amount is recomputed as remaining
+                            // units times purchase NAV, rounded to 2 places. For example, 30 units
+                            // at 12.5 gives 375.00.
+                            drDividend["Amount"] = Math.Round(Convert.ToDecimal(drDividend["BalanceUnits"]) * Convert.ToDecimal(drDividend["PurchaseNAV"]), 2);
+                        }
+                        dvdncompl = 0;
+                        // Uses the reinvestment rows with TranTypeID 4 dated after this inflow.
+                        // The date is compared as text inside the filter expression.
+                        selRows = dttransaction.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"] + " AND TranTypeID=4 AND TranDate>'" + dr["TranDate"] + "'");
+
+                        if (selRows.Length > 0)
+                        {
+                            int divcount = 0;
+                            foreach (DataRow drTemp in selRows)
+                            {
+                                divdamt = Convert.ToDecimal(drTemp["Amount"]);
+                                mulbalunt = Convert.ToDecimal(dr["BalanceUnits"]);
+                                blncunts = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
+
+                                outdvdn = 0;
+                                // Each dividend is shared out by holding: dividend divided by
+                                // units held before it, times this lot's units. For example, 1000
+                                // over 500 units times 30 units gives 60. A zero unit balance
+                                // throws a divide-by-zero error.
+                                outdvdn = Decimal.Divide(divdamt, blncunts) * mulbalunt;
+                                dvdncompl = dvdncompl + outdvdn;
+                                divcount = divcount + 1;
+                            }
+
+                            // Math.Round on a decimal rounds to the nearest even whole number at
+                            // .5.
+                            drDividend["DiviRE"] = Math.Round(dvdncompl);
+                        }
+                        else
+                        {
+                            drDividend["DiviRE"] = 0;
+                        }
+
+                        totdividnd = 0;
+                        // Payout rows with TranTypeID 11 are taken from the dividend table, not
+                        // from the transaction table.
+                        fltRows = dtDividend.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"] + " AND TranTypeID=11 AND TranDate>'" + dr["TranDate"] + "'");
+                        if (fltRows.Length > 0)
+                        {
+                            int divcount = 0;
+                            foreach (DataRow drTemp in fltRows)
+                            {
+                                divdamt = Convert.ToDecimal(drTemp["Amount"]);
+                                mulbalunt = Convert.ToDecimal(dr["BalanceUnits"]);
+                                blncunts = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
+
+                                outdvdn = 0;
+                                outdvdn = Decimal.Divide(divdamt, blncunts) * mulbalunt;
+                                totdividnd = totdividnd + outdvdn;
+                                divcount = divcount + 1;
+
+                            }
+
+                            drDividend["DiviPayout"] = Math.Round(totdividnd);
+                        }
+                        else
+                        {
+                            drDividend["DiviPayout"] = 0;
+                        }
+                        if (drDividend != null)
+                        {
+                            diifereCloned.Rows.Add(drDividend);
+                        }
+                    }
+                }
+
+                // Only rows with TranTypeID 3 count towards the total; every other copied row is
+                // dropped before summing.
+                selRows = diifereCloned.Select("TranTypeID<>3");
+                if (selRows != null && selRows.Length > 0)
+                {
+                    foreach (DataRow dr in selRows)
+                    {
+                        diifereCloned.Rows.Remove(dr);
+                    }
+                }
+                if (diifereCloned != null && diifereCloned.Rows.Count > 0)
+                {
+                    // If no rows are left, both totals stay 0 and the method returns 0.
+                    dbtddiounts = Convert.ToDecimal(diifereCloned.Compute("SUM(DiviRE)", ""));
+                    ttltotdividnd = Convert.ToDecimal(diifereCloned.Compute("SUM(DiviPayout)", ""));
+
+                }
+                GrandTotal = Convert.ToDouble(dbtddiounts + ttltotdividnd);
+                #endregion
+
+            }
+            catch
+            {
+                throw;
+            }
+            return GrandTotal;
+        }
+
+        /// <summary>
+        /// Copies only these ten columns. Any other column in the cloned schema stays null.
+        /// </summary>
+        private DataRow AddNewRowValues(DataRow inwardRow, DataRow newRow)
+        {
+            newRow["TranID"] = inwardRow["TranID"];
+            newRow["FoliID"] = inwardRow["FoliID"];
+            newRow["FundID"] = inwardRow["FundID"];
+            newRow["BalanceUnits"] = inwardRow["BalanceUnits"];
+            newRow["TranDate"] = inwardRow["TranDate"];
+            newRow["Amount"] = inwardRow["Amount"];
+            newRow["TranTypeID"] = inwardRow["TranTypeID"];
+            newRow["SystematicID"] = inwardRow["SystematicID"];
+            newRow["PurchaseNAV"] = inwardRow["PurchaseNAV"];
+            newRow["MembID"] = inwardRow["MembID"];
+
+            return newRow;
+        }
+
+        /// <summary>
+        /// Wraps the shared library call; a new CommonLibBL is created for every dividend, so each
+        /// call makes its own lookup.
+        /// </summary>
+        public decimal GetBalanceUnitsBeforeDividend(int membID, int foliID, int fundID, DateTime diviDate)
+        {
+            CommonLibBL objCommonLibBL = null;
+            decimal balunits = 0;
+            try
+            {
+                objCommonLibBL = new CommonLibBL(this.dataLibrary);
+                balunits = objCommonLibBL.GetBalanceUnitsBeforeDividend(membID, foliID, fundID, diviDate);
+                return balunits;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+    }
+}
