@@ -3,7 +3,6 @@ using System.Data;
 using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
 using Bralerio.Shared.VMGold.MF;
 

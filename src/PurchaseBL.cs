@@ -1,5 +1,4 @@
 using System.Data;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;

@@ -1,6 +1,5 @@
 using System.Data;
 using Bralerio.Shared.Report;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.VMGold.MF;

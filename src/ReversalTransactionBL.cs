@@ -1,7 +1,5 @@
 using Bralerio.AppServices.Exception;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 using Bralerio.Shared.Report;
-using Bralerio.Shared.VMGold.MF.Common;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
 using System.Data;
 using Bralerio.Shared.DataAccess;

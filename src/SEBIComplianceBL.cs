@@ -334,7 +334,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     }
 
                                 }
-                                catch (Exception)
+                                catch (System.Exception)
                                 {
                                 }
 
@@ -408,7 +408,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         }
 
 
-                        catch (Exception exe)
+                        catch (System.Exception exe)
                         {
                             throw exe;
                         }
@@ -554,7 +554,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 exemDataRow["LoadFlag"] = finalDataRow["LoadFlag"];                
             }
 
-            catch (Exception exe)
+            catch (System.Exception exe)
             {
                 throw exe;
             }

@@ -1,12 +1,9 @@
 using System;
 using Bralerio.AppServices.Exception;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
 using System.Data;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF.CommonLib;
-using Bralerio.Shared.VMGold.MF.Common;
 
 namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 {

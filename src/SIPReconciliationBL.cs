@@ -1,9 +1,7 @@
 using System.Data;
 using Bralerio.Shared.VMGold.MF.DataAccess;
 using Bralerio.Shared.Report;
-using Bralerio.Shared.Common;
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.VMGold.MF.Common;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
 using Bralerio.Shared.VMGold.MF;
 using Bralerio.AppServices.BusinessLogic.VMGold.MF;

@@ -1,12 +1,9 @@
 using System;
 using Bralerio.AppServices.Exception;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
 using System.Data;
 using Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF.CommonLib;
-using Bralerio.Shared.VMGold.MF.Common;
 
 namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 {
@@ -140,7 +137,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         if (!isSIPNActiveForBasis)
                             continue;
 
-                        BusinessDone = objBLCom.GetBusinessDoneForPayable(Convert.ToInt32(schemeRow["IncePayaID"]), Convert.ToInt32(schemeRow["Basis"]), schemestarDate, schemeEndDate, miniApplSize, miniMobiAmount, salesChannelID, objIDAL, out payableLevel, out IsQualified);
+                        BusinessDone = objBLCom.GetBusinessDoneForPayable(Convert.ToInt32(schemeRow["IncePayaID"]), Convert.ToInt32(schemeRow["Basis"]), schemestarDate, schemeEndDate, miniApplSize, miniMobiAmount, salesChannelID, objIDAL, ref payableLevel, ref IsQualified);
 
                         // Failure rows, and qualified rows with zero business done, keep a reward
                         // of 0.
@@ -161,11 +158,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 // other type leaves the reward text empty.
                                 if (Convert.ToInt32(schemeRow["RewaInceType"]) == (int)INCENTIVETYPE.Kind)
                                 {
-                                    newSubDaraset["RewaQualKind"] = objBLCom.GetKindTypeRewardEarnedForPayable(BusinessDone, newSubDaraset, paySource.Tables[0], out RewaLeve);
+                                    newSubDaraset["RewaQualKind"] = objBLCom.GetKindTypeRewardEarnedForPayable(BusinessDone, newSubDaraset, paySource.Tables[0], ref RewaLeve);
                                 }
                                 else if (Convert.ToInt32(schemeRow["RewaInceType"]) == (int)INCENTIVETYPE.Cash)
                                 {
-                                    RewaQual = objBLCom.GetCashRewardEarnedForPayable(BusinessDone, newSubDaraset, paySource.Tables[0], out RewaLeve);
+                                    RewaQual = objBLCom.GetCashRewardEarnedForPayable(BusinessDone, newSubDaraset, paySource.Tables[0], ref RewaLeve);
                                     newSubDaraset["RewaQualKind"]="Rs."+ RewaQual.ToString();
 
                                 }

@@ -1,0 +1,42 @@
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared.Report;
+using Bralerio.Shared.VMGold.MF;
+using Bralerio.Shared.VMGold.MF.DataAccess;
+
+namespace Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF
+{
+    /// <summary>
+    /// Gives the data layer object of a mutual-fund office report key.
+    /// </summary>
+    public class MFREOfficeDALFactory
+    {
+        #region "Variables"
+
+        private DataLib dataLibrary = null;
+
+        #endregion
+
+        #region "Constructor"
+
+        public MFREOfficeDALFactory(DataLib dataLib)
+        {
+            dataLibrary = dataLib;
+        }
+
+        #endregion
+
+        #region "Public Methods"
+
+        public IProcessReportData GetMFREOfficeDAL(REOffice reOffice)
+        {
+            return GetMFREOfficeDALEx(reOffice);
+        }
+
+        public IProcessReportDataEx GetMFREOfficeDALEx(REOffice reOffice)
+        {
+            return new ReportDAL(dataLibrary, reOffice.ToString());
+        }
+
+        #endregion
+    }
+}

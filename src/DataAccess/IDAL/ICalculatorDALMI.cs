@@ -1,0 +1,12 @@
+using System;
+
+namespace Bralerio.AppServices.DataAccess.IDAL.VMGold.MF
+{
+    /// <summary>
+    /// Calculations of the insurance office that need the database.
+    /// </summary>
+    public interface ICalculatorDALMI
+    {
+        int GetAge(int prodID, bool flag, DateTime asOnDate, DateTime birthDate);
+    }
+}
