@@ -168,3 +168,15 @@ JOIN Member m ON m.MembID = f.MembID
 JOIN InvestorGroup g ON g.GrouID = m.GrouID
 JOIN Fund fu ON fu.FundID = t.FundID
 JOIN AMC a ON a.AMCID = fu.AMCID;
+
+-- == Transaction reports ==
+
+-- == Holdings, fund and deposit reports ==
+
+-- == SIP, STP and SWP registrations ==
+
+-- == Trail and upfront commission ==
+
+-- == Incentives ==
+
+-- == Insurance and SEBI compliance ==
