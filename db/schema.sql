@@ -150,7 +150,8 @@ CREATE TABLE Transactions (
     Amount numeric NOT NULL,
     BranID int REFERENCES Branch,
     SaleChanID int REFERENCES SalesChannel,
-    ReveTranID int REFERENCES Transactions
+    ReveTranID int REFERENCES Transactions,
+    SwitTranID int REFERENCES Transactions -- a switch in: the switch out it came from
 );
 
 -- Each transaction with its type, folio, investor, group (DistID: the distributor whose books
@@ -170,6 +171,15 @@ JOIN Fund fu ON fu.FundID = t.FundID
 JOIN AMC a ON a.AMCID = fu.AMCID;
 
 -- == Transaction reports ==
+
+-- A folio moved from one broker (distributor code, ARN) to another on ChanDate.
+CREATE TABLE BrokerChange (
+    FoliID int NOT NULL REFERENCES Folio,
+    ChanDate date NOT NULL,
+    OldBrokCode text NOT NULL,
+    NewBrokCode text NOT NULL,
+    PRIMARY KEY (FoliID, ChanDate)
+);
 
 -- == Holdings, fund and deposit reports ==
 
