@@ -98,7 +98,8 @@ CREATE TABLE Fund (
     FundName text NOT NULL,
     FundShorName text,
     FundCateID int REFERENCES FundCategory,
-    FundClasID int REFERENCES FundClass
+    FundClasID int REFERENCES FundClass,
+    MatuDate date
 );
 
 CREATE TABLE DailyNAV (
@@ -172,6 +173,27 @@ JOIN AMC a ON a.AMCID = fu.AMCID;
 -- == Transaction reports ==
 
 -- == Holdings, fund and deposit reports ==
+
+-- A member's fixed ('FD') or recurring ('RD') deposit with a company or bank (CompName).
+-- Amount: an FD's sum deposited, an RD's monthly instalment; MatuAmou: the sum repaid at maturity.
+CREATE TABLE Deposit (
+    DepoID int PRIMARY KEY,
+    MembID int NOT NULL REFERENCES Member,
+    DepoType char(2) NOT NULL,
+    CompName text NOT NULL,
+    DepoNumb text NOT NULL,
+    StarDate date NOT NULL,
+    MatuDate date NOT NULL,
+    Amount numeric NOT NULL,
+    MatuAmou numeric
+);
+
+-- The due dates of a recurring deposit's instalments.
+CREATE TABLE RDInstallment (
+    DepoID int NOT NULL REFERENCES Deposit,
+    DueDate date NOT NULL,
+    PRIMARY KEY (DepoID, DueDate)
+);
 
 -- == SIP, STP and SWP registrations ==
 
