@@ -179,4 +179,65 @@ JOIN AMC a ON a.AMCID = fu.AMCID;
 
 -- == Incentives ==
 
+-- A competition an offerer runs for distributor DistID's business: AvaiFrom is the offerer's type
+-- (1 an AMC) and AvaiFromID the offerer (the AMCID); its applications are those into the offerer's
+-- funds. Basis 1 counts applications, 2 sums their amounts; RewaInceType 1 cash, 2 in kind;
+-- RewaInceUnit 1 rupees, 2 percent (NULL in kind); CalcOn 1 on all business, 2 beyond each slab.
+CREATE TABLE IncentiveCompetition (
+    InceID int PRIMARY KEY,
+    DistID int NOT NULL REFERENCES Distributor,
+    ScheTitl text NOT NULL,
+    AvaiFrom int NOT NULL,
+    AvaiFromID int NOT NULL,
+    StarDate date NOT NULL,
+    EndDate date NOT NULL,
+    Basis int NOT NULL,
+    RewaInceType int NOT NULL,
+    RewaInceUnit int,
+    CalcOn int NOT NULL,
+    MiniApplSize int,
+    MiniMobiAmou int
+);
+
+-- A slab holds business above InceFrom up to InceTo (NULL in the open top slab); Incentive is the
+-- cash rate, RewaDesc the reward in kind.
+CREATE TABLE IncentiveCompetitionSlab (
+    InceID int NOT NULL REFERENCES IncentiveCompetition,
+    InceFrom int NOT NULL,
+    InceTo int,
+    Incentive numeric,
+    RewaDesc text
+);
+
+-- A scheme distributor DistID runs for its sales channels, its columns as in IncentiveCompetition;
+-- its applications are those its channels brought.
+CREATE TABLE IncentivePayable (
+    IncePayaID int PRIMARY KEY,
+    DistID int NOT NULL REFERENCES Distributor,
+    ScheTitl text NOT NULL,
+    StarDate date NOT NULL,
+    EndDate date NOT NULL,
+    Basis int NOT NULL,
+    RewaInceType int NOT NULL,
+    RewaInceUnit int,
+    CalcOn int NOT NULL,
+    MiniApplSize int,
+    MiniMobiAmou int
+);
+
+CREATE TABLE IncentivePayableSlab (
+    IncePayaID int NOT NULL REFERENCES IncentivePayable,
+    InceFrom int NOT NULL,
+    InceTo int,
+    Incentive numeric,
+    RewaDesc text
+);
+
+-- The sales channels eligible for a scheme.
+CREATE TABLE IncentivePayableChannel (
+    IncePayaID int NOT NULL REFERENCES IncentivePayable,
+    SaleChanID int NOT NULL REFERENCES SalesChannel,
+    PRIMARY KEY (IncePayaID, SaleChanID)
+);
+
 -- == Insurance and SEBI compliance ==

@@ -429,11 +429,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             // bound itself is returned. Zero business is the exception and returns
                             // level 1.
                             currSlabLevel = Convert.ToInt32(rewardTable.Rows[level]["InceFrom"]);
+                            // +1 to check in next slab starting from
+                            nextLevelFromVal = Convert.ToInt32(rewardTable.Rows[level]["InceFrom"]) + 1;
                             if (businessDoneValue == 0)
                             {
                                 currSlabLevel = 1;
-                                // +1 to check in next slab starting from
-                                nextLevelFromVal = Convert.ToInt32(rewardTable.Rows[level]["InceFrom"]) + 1;
                             }
                             break;
                         }

@@ -292,8 +292,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
         }
         /// <summary>
-        /// Builds the display text of the reward at the next slab. For an amount reward the
-        /// incentive of the first slab whose InceFrom is not yet passed is used; the text then
+        /// Builds the display text of the reward at the next slab. The incentive (in kind, the
+        /// description) of the first slab whose InceFrom is not yet passed is used; the text then
         /// depends on Basis, CalcOn and RewaInceUnit.
         /// </summary>
         private string GetRewardNextSlab(int businessDoneValue, int nextLevel, DataRow inceRow, DataTable applMobiDone)
@@ -353,6 +353,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 if (businessDoneValue <= Convert.ToInt32(row["InceFrom"]))
                                 {
                                     kindReward = Convert.ToString(row["RewaDesc"]);
+                                    break;
                                 }
                             }
                             else

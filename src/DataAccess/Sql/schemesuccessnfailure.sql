@@ -1,0 +1,41 @@
+-- schemesuccessnfailure: distributor @DistID's incentive schemes for its sales channels that run
+-- within @StartDate to @EndDate, and its sales channels; the sub-queries take the class's names.
+--@ main RESchemeSuccessNFailureTable
+SELECT IncePayaID AS "IncePayaID", ScheTitl AS "ScheTitl", StarDate AS "StarDate", EndDate AS "EndDate",
+       Basis AS "Basis", RewaInceType AS "RewaInceType", RewaInceUnit AS "RewaInceUnit",
+       CalcOn AS "CalcOn", MiniApplSize AS "MiniApplSize", MiniMobiAmou AS "MiniMobiAmou",
+       NULL::int AS "BusinessDone", NULL::numeric AS "RewaQual", NULL::int AS "RewaLeve",
+       NULL::text AS "RewaQualKind"
+FROM IncentivePayable
+WHERE DistID = @DistID::int
+  AND StarDate <= @EndDate::date
+  AND EndDate >= @StartDate::date
+ORDER BY StarDate, IncePayaID;
+--@ main RESalesChannelTable
+SELECT s.SaleChanID AS "SaleChanID", s.ChanCode AS "ChanCode", s.ChanName AS "ChanName",
+       s.ChanShorName AS "ChanShorName", s.ChanType AS "ChanType", ct.ChanTypeDesc AS "ChanTypeDesc"
+FROM SalesChannel s
+LEFT JOIN ChannelType ct ON ct.ChanType = s.ChanType
+WHERE s.DistID = @DistID::int
+ORDER BY s.SaleChanID;
+--@ GetRewardDetails RERewardTable
+SELECT InceFrom AS "InceFrom", InceTo AS "InceTo", Incentive AS "incentive", RewaDesc AS "RewaDesc"
+FROM IncentivePayableSlab
+WHERE IncePayaID = @IncePayaID::int
+ORDER BY InceFrom;
+--@ CheckSalesChannelEligibility REEligibilityTable
+SELECT count(*) AS "RecCount"
+FROM IncentivePayableChannel
+WHERE IncePayaID = @IncePayaID::int
+  AND SaleChanID = @SaleChanID::int;
+--@ GetBusinessDone REApplicationTable
+-- One row per purchase or SIP instalment the channel brought, neither a reversal nor reversed.
+SELECT t.Amount AS "Amount"
+FROM Transactions t
+WHERE t.SaleChanID = @SaleChanID::int
+  AND t.TranTypeID IN (1, 3)
+  AND t.TranDate BETWEEN @FromDate::date AND @ToDate::date
+  AND t.Amount >= @MinApplSize::int
+  AND t.ReveTranID IS NULL
+  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID)
+ORDER BY t.TranDate, t.TranID;
