@@ -138,7 +138,8 @@ INSERT INTO TranType VALUES
 
 -- Units and Amount are positive; a reversal is a row of the same type with both negated and
 -- ReveTranID naming the transaction it reverses. SaleChanID and BranID: the sales channel and
--- branch that brought it.
+-- branch that brought it. TranLoadAmou and STT: the exit load and the securities transaction tax
+-- an outflow bore.
 CREATE TABLE Transactions (
     TranID int PRIMARY KEY,
     FoliID int NOT NULL REFERENCES Folio,
@@ -150,7 +151,9 @@ CREATE TABLE Transactions (
     Amount numeric NOT NULL,
     BranID int REFERENCES Branch,
     SaleChanID int REFERENCES SalesChannel,
-    ReveTranID int REFERENCES Transactions
+    ReveTranID int REFERENCES Transactions,
+    TranLoadAmou numeric,
+    STT numeric
 );
 
 -- Each transaction with its type, folio, investor, group (DistID: the distributor whose books
@@ -180,3 +183,112 @@ JOIN AMC a ON a.AMCID = fu.AMCID;
 -- == Incentives ==
 
 -- == Insurance and SEBI compliance ==
+
+CREATE TABLE Insurer (
+    InsuID int PRIMARY KEY,
+    InsuName text NOT NULL
+);
+
+-- ProdType: 'L' life, 'A' annuity. AgeNearBirt: true where the product takes the age nearest
+-- birthday, false the age last birthday.
+CREATE TABLE InsuranceProduct (
+    ProdID int PRIMARY KEY,
+    InsuID int NOT NULL REFERENCES Insurer,
+    ProdName text NOT NULL,
+    ProdType text NOT NULL,
+    AgeNearBirt boolean NOT NULL DEFAULT false
+);
+
+-- A policy held by member MembID, sold through sales channel SaleChanID. PaymMode: 'Y', 'H', 'Q',
+-- 'M' or 'S' (single premium); InstPrem: the premium of one instalment; Term and PremTerm: the
+-- policy and premium-paying terms in years from CommDate; BirtDate: the life assured's.
+CREATE TABLE Policy (
+    PoliKey int PRIMARY KEY,
+    PoliNumb text NOT NULL,
+    ProdID int NOT NULL REFERENCES InsuranceProduct,
+    MembID int NOT NULL REFERENCES Member,
+    SaleChanID int REFERENCES SalesChannel,
+    CommDate date NOT NULL,
+    BirtDate date,
+    SumAssu numeric NOT NULL,
+    InstPrem numeric NOT NULL,
+    PaymMode text NOT NULL,
+    Term int NOT NULL,
+    PremTerm int NOT NULL
+);
+
+CREATE TABLE PremiumSchedule (
+    PoliKey int NOT NULL REFERENCES Policy,
+    DueDate date NOT NULL,
+    InstPrem numeric NOT NULL,
+    PRIMARY KEY (PoliKey, DueDate)
+);
+
+-- TranType: 'R' a premium paying the instalment due on DueTo, 'T' a top-up (no DueTo).
+CREATE TABLE PremiumPayment (
+    PaymID int PRIMARY KEY,
+    PoliKey int NOT NULL REFERENCES Policy,
+    DateOfPaym date NOT NULL,
+    PaidAmou numeric NOT NULL,
+    DueTo date,
+    TranType text NOT NULL
+);
+
+CREATE TABLE AnnuityPayout (
+    PoliKey int NOT NULL REFERENCES Policy,
+    PaidDate date NOT NULL,
+    AnnuAmou numeric NOT NULL
+);
+
+-- A commission rate of a sales channel group from WEFDate, for one insurer's product where
+-- IsInsuProd. Each range applies where its upper end ("To") is above 0; PoliYearTo NULL leaves the
+-- policy years open above. PaymMode: the payment mode letters the rate allows.
+CREATE TABLE CommissionRate (
+    RateID int PRIMARY KEY,
+    SaleChanGrouID smallint NOT NULL REFERENCES SalesChannelGroup,
+    WEFDate date NOT NULL,
+    IsInsuProd boolean NOT NULL DEFAULT false,
+    InsuID int REFERENCES Insurer,
+    ProdID int REFERENCES InsuranceProduct,
+    TermFrom int NOT NULL DEFAULT 0,
+    TermTo int NOT NULL DEFAULT 0,
+    PPTFrom int NOT NULL DEFAULT 0,
+    PPTTo int NOT NULL DEFAULT 0,
+    SumFrom numeric NOT NULL DEFAULT 0,
+    SumTo numeric NOT NULL DEFAULT 0,
+    AnnuPremFrom numeric NOT NULL DEFAULT 0,
+    AnnuPremTo numeric NOT NULL DEFAULT 0,
+    AgeFrom int NOT NULL DEFAULT 0,
+    AgeTo int NOT NULL DEFAULT 0,
+    PoliYearFrom int NOT NULL DEFAULT 1,
+    PoliYearTo int,
+    PaymMode text NOT NULL,
+    CommRate numeric NOT NULL,
+    TopUpRate numeric NOT NULL DEFAULT 0
+);
+
+-- Each policy with its product, insurer, holder, group (DistID) and sales channel; PremEndDate and
+-- MatuDate: the ends of the premium-paying and policy terms.
+CREATE VIEW PolicyView AS
+SELECT p.PoliKey, p.PoliNumb, p.ProdID, pr.ProdName, pr.ProdType, pr.InsuID, i.InsuName, p.MembID,
+       m.MembName, g.GrouID, g.GrouName, g.DistID, p.SaleChanID, sc.ChanName, sc.SaleChanGrouID,
+       p.CommDate, p.BirtDate, p.SumAssu, p.InstPrem, p.PaymMode, p.Term, p.PremTerm,
+       (p.CommDate + make_interval(years => p.PremTerm))::date AS PremEndDate,
+       (p.CommDate + make_interval(years => p.Term))::date AS MatuDate
+FROM Policy p
+JOIN InsuranceProduct pr ON pr.ProdID = p.ProdID
+JOIN Insurer i ON i.InsuID = pr.InsuID
+JOIN Member m ON m.MembID = p.MembID
+JOIN InvestorGroup g ON g.GrouID = m.GrouID
+LEFT JOIN SalesChannel sc ON sc.SaleChanID = p.SaleChanID;
+
+-- A fund's exit load from WEFDate (the one in force on the purchase date applies): Load percent
+-- on units held DaysFrom to DaysTo days, ExemPerc percent of them free of it.
+CREATE TABLE ExitLoad (
+    FundID int NOT NULL REFERENCES Fund,
+    WEFDate date NOT NULL,
+    DaysFrom int NOT NULL,
+    DaysTo int NOT NULL,
+    Load numeric NOT NULL,
+    ExemPerc numeric
+);

@@ -129,7 +129,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         #region COLLECTING RATE CONDITIONS
 
                         saleChanGrouId = rateRow["SaleChanGrouID"].ToString();
-                        date = Convert.ToDateTime(rateRow["WEFDate"]).ToString("dd/MM/yyyy");
+                        date = Bralerio.Shared.DateLibrary.ConvertDateToInternational(Convert.ToDateTime(rateRow["WEFDate"]));
 
                         polyTermFr = rateRow["TermFrom"].ToString();
                         polyTermTo = rateRow["TermTo"].ToString();
@@ -159,8 +159,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             rowFilter.Append(" AND InsuID = " + insuId + " AND ProdID = " + prodId);
                         }
 
-                        // The effective date is put into the filter as a dd/MM/yyyy literal, so
-                        // the match depends on how the DataView reads that date text.
+                        // The effective date is put into the filter as a yyyy-MM-dd literal, which
+                        // the DataView reads the same in any culture.
                         rowFilter.Append(" AND DateOfPaym >= '" + date + "' ");
 
                         if (Convert.ToDouble(polyTermTo) > 0)
@@ -326,7 +326,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                 int dif;
                 TimeSpan diff = fupDate.Subtract(commDate);
-                dif = diff.Days / 30;
+                dif = (fupDate.Year - commDate.Year) * 12 + fupDate.Month - commDate.Month;
                 if (commDate.Day > fupDate.Day)
                 {
                     dif--;

@@ -87,7 +87,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             // A mode step of 0 ("S") or an unknown mode never moves the date
                             // forward, so the loop would not end for such a policy while the first
                             // due date is before the end date.
-                            fromDate = fromDate.AddMonths(GetModeDiviFact(Convert.ToString(row["Payment"])));
+                            fromDate = Convert.ToDateTime(row["AmtToBePaidBefore1"]).Date.AddMonths(GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
                             value++;
 
                         }

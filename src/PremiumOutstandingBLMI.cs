@@ -90,7 +90,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             }
                             // A 0 step ("S" or an unknown mode) leaves the date unchanged, so the
                             // loop does not end while that date stays in range.
-                            fromDate = fromDate.AddMonths(GetModeDiviFact(Convert.ToString(row["Payment"])));
+                            fromDate = Convert.ToDateTime(row["AmtToBePaidBefore1"]).Date.AddMonths(GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
                             value++;
                         }
                         row["UnpaidPrems"] = value;

@@ -34,6 +34,10 @@ namespace Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF
 
         public IProcessReportDataEx GetMFREOfficeDALEx(REOffice reOffice)
         {
+            if (reOffice == REOffice.ShortTermGainLossReport)
+            {
+                return new ShortTermGainLossDAL(dataLibrary);
+            }
             return new ReportDAL(dataLibrary, reOffice.ToString());
         }
 
