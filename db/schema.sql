@@ -150,7 +150,8 @@ CREATE TABLE Transactions (
     Amount numeric NOT NULL,
     BranID int REFERENCES Branch,
     SaleChanID int REFERENCES SalesChannel,
-    ReveTranID int REFERENCES Transactions
+    ReveTranID int REFERENCES Transactions,
+    BrokFromID int -- the principal broker it came through, if any; that broker, not the AMC, pays its trail
 );
 
 -- Each transaction with its type, folio, investor, group (DistID: the distributor whose books
@@ -176,6 +177,122 @@ JOIN AMC a ON a.AMCID = fu.AMCID;
 -- == SIP, STP and SWP registrations ==
 
 -- == Trail and upfront commission ==
+
+-- Trail the distributor earns: BrokRate percent a year of the value of units aged FromDays to
+-- ToDays (both included), for units bought on or after EffeDate (the latest such EffeDate).
+-- Offerer is who pays: 1 the AMC (OffeID its AMCID), 2 a principal broker (OffeID the broker's
+-- id, the BrokFromID of the transactions it brought).
+CREATE TABLE TrailRate (
+    FundID int NOT NULL REFERENCES Fund,
+    Offerer int NOT NULL,
+    OffeID int NOT NULL,
+    EffeDate date NOT NULL,
+    FromDays int NOT NULL,
+    ToDays int NOT NULL,
+    BrokRate numeric NOT NULL
+);
+
+-- Trail the distributor pays a sales channel on the units it brought, in the same form.
+CREATE TABLE TrailPayRate (
+    FundID int NOT NULL REFERENCES Fund,
+    SaleChanID int NOT NULL REFERENCES SalesChannel,
+    EffeDate date NOT NULL,
+    FromDays int NOT NULL,
+    ToDays int NOT NULL,
+    BrokRate numeric NOT NULL
+);
+
+-- Trail an AMC paid on a folio's units of a fund, with the sales channel its statement names.
+CREATE TABLE TrailReceipt (
+    FoliID int NOT NULL REFERENCES Folio,
+    FundID int NOT NULL REFERENCES Fund,
+    SaleChanID int REFERENCES SalesChannel,
+    RecDate date NOT NULL,
+    Amount numeric NOT NULL
+);
+
+-- Upfront brokerage an AMC pays on the purchases and SIP instalments of a fund made on or after
+-- EffeDate (the latest such EffeDate): BrokRate percent of the amount (CalcOn 1, gross) or of
+-- units times NAV (CalcOn 2, net amount).
+CREATE TABLE UBRate (
+    FundID int NOT NULL REFERENCES Fund,
+    EffeDate date NOT NULL,
+    CalcOn smallint NOT NULL,
+    BrokRate numeric NOT NULL
+);
+
+-- Upfront brokerage the distributor pays a sales channel: BrokRate percent of the amount.
+CREATE TABLE UBPayRate (
+    SaleChanID int NOT NULL REFERENCES SalesChannel,
+    FundID int NOT NULL REFERENCES Fund,
+    EffeDate date NOT NULL,
+    BrokRate numeric NOT NULL
+);
+
+-- Upfront brokerage received from the AMC on a transaction.
+CREATE TABLE UBReceipt (
+    TranID int NOT NULL REFERENCES Transactions,
+    RecDate date NOT NULL,
+    Amount numeric NOT NULL
+);
+
+-- Service tax on the commission invoiced to AMCs: TaxRate percent from EffeDate.
+CREATE TABLE ServiceTaxRate (
+    EffeDate date PRIMARY KEY,
+    TaxRate numeric NOT NULL
+);
+
+-- The transactions that move units, less reversals and the transactions they reverse, with the
+-- investor's distributor, the sales channel and the principal broker: the lots of the trail.
+CREATE VIEW TrailTransactionView AS
+SELECT t.TranID, t.FoliID, t.FundID, t.AMCID, t.TranTypeID, t.TranDate, t.Units, t.UnitSign,
+       t.FoliNumb, t.MembID, t.MembName, t.ShorName, t.AMCName, t.FundName, t.FundShorName,
+       t.DistID, d.DistName, d.ARN, t.BranID, t.SaleChanID, s.ChanName, x.BrokFromID
+FROM TransactionView t
+JOIN Transactions x ON x.TranID = t.TranID
+JOIN Distributor d ON d.DistID = t.DistID
+LEFT JOIN SalesChannel s ON s.SaleChanID = t.SaleChanID
+WHERE t.UnitSign <> 0 AND t.ReveTranID IS NULL
+  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID);
+
+-- Each purchase and SIP instalment (a reversal negative) with the upfront brokerage receivable
+-- from the AMC at the fund's rate in force on its date, and that payable to its sales channel
+-- (rates 0 where none is in force).
+CREATE VIEW UpfrontBrokerageView AS
+SELECT t.TranID, t.TranDate, t.TranType, t.Units, t.NAV, t.Amount, t.DistID, t.GrouName,
+       t.MembName, t.FoliNumb, t.AMCID, t.AMCName, t.FundName, t.SaleChanID, s.ChanCode,
+       s.ChanName, b.BranName, r.CalcOn, COALESCE(r.BrokRate, 0) AS BrokRate,
+       ROUND(CASE WHEN r.CalcOn = 2 THEN t.Units * t.NAV ELSE t.Amount END
+             * COALESCE(r.BrokRate, 0) / 100, 2) AS Brokerage,
+       COALESCE(p.BrokRate, 0) AS PayRate,
+       ROUND(t.Amount * COALESCE(p.BrokRate, 0) / 100, 2) AS PayBrokerage
+FROM TransactionView t
+LEFT JOIN SalesChannel s ON s.SaleChanID = t.SaleChanID
+LEFT JOIN Branch b ON b.BranID = t.BranID
+LEFT JOIN LATERAL (SELECT CalcOn, BrokRate FROM UBRate
+                   WHERE FundID = t.FundID AND EffeDate <= t.TranDate
+                   ORDER BY EffeDate DESC LIMIT 1) r ON true
+LEFT JOIN LATERAL (SELECT BrokRate FROM UBPayRate
+                   WHERE SaleChanID = t.SaleChanID AND FundID = t.FundID AND EffeDate <= t.TranDate
+                   ORDER BY EffeDate DESC LIMIT 1) p ON true
+WHERE t.TranTypeID IN (1, 3);
+
+-- Commission received from AMCs, one row a receipt: upfront brokerage on a transaction or trail
+-- on a folio's units of a fund.
+CREATE VIEW CommissionReceiptView AS
+SELECT 'Upfront' AS CommType, r.RecDate, r.Amount, t.DistID, t.AMCID, t.AMCName, t.FundName,
+       t.FoliNumb, t.MembName, t.SaleChanID
+FROM UBReceipt r
+JOIN TransactionView t ON t.TranID = r.TranID
+UNION ALL
+SELECT 'Trail', r.RecDate, r.Amount, g.DistID, fu.AMCID, a.AMCName, fu.FundName,
+       f.FoliNumb, m.MembName, r.SaleChanID
+FROM TrailReceipt r
+JOIN Folio f ON f.FoliID = r.FoliID
+JOIN Member m ON m.MembID = f.MembID
+JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN Fund fu ON fu.FundID = r.FundID
+JOIN AMC a ON a.AMCID = fu.AMCID;
 
 -- == Incentives ==
 

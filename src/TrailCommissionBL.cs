@@ -421,9 +421,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             trailDys = timeSpan.Days + 1;
                         }
                         commissionRow["TrailFor"] = trailDys;
-                        // The age still counts from the original purchase date; the rate lookup,
-                        // though, uses the redemption date.
-                        unitsAgeDays = CalculateUnitsAgeDays(Convert.ToDateTime(fifoRow["TranDate"]), Convert.ToDateTime(startDate), trailDys);
+                        // The age still counts from the original purchase date (to the slice
+                        // date, then its trail days); the rate lookup, though, uses the redemption date.
+                        unitsAgeDays = CalculateUnitsAgeDays(Convert.ToDateTime(fifoRow["TranDate"]), Convert.ToDateTime(redemptionRow["TranDate"]), trailDys);
                         commissionRow["UnitsAgeDays"] = unitsAgeDays;
 
                         commRate = GetCommissionRate(Convert.ToInt32(folioRow["FundId"]), Convert.ToInt32(folioRow["offerer"]), Convert.ToInt32(folioRow["OffeId"]), Convert.ToInt32(fifoRow["TranTypeId"]), unitsAgeDays, Convert.ToDateTime(redemptionRow["TranDate"]));
@@ -596,15 +596,17 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             else
                             {
                                 // An exact match uses the inward up completely on this date, so no
-                                // slice is added.
-                                inwardRows[j]["BalanceDateUpto"] = outwardTable.Rows[i]["TranDate"];
+                                // slice is added; an inward already cut keeps its own end date, and
+                                // its latest slice (the last row, as above) ends here instead.
+                                (inwardRows[j]["BalanceDateUpto"] == DBNull.Value ? inwardRows[j] : redemptionTable.Rows[redemptionTable.Rows.Count - 1])["BalanceDateUpto"] = outwardTable.Rows[i]["TranDate"];
                             }
                             outInwardAdjUnits = units;
                             units = 0;
                         }
                         else
                         {
-                            inwardRows[j]["BalanceDateUpto"] = outwardTable.Rows[i]["TranDate"];
+                            // Used up as well: the inward, or its latest slice, ends here.
+                            (inwardRows[j]["BalanceDateUpto"] == DBNull.Value ? inwardRows[j] : redemptionTable.Rows[redemptionTable.Rows.Count - 1])["BalanceDateUpto"] = outwardTable.Rows[i]["TranDate"];
                             units = units - balInwardUnitsTransaction;
                             outInwardAdjUnits = balInwardUnitsTransaction;
                         }

@@ -249,6 +249,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     rowTrailCommTable["AMCId"] = folioRow["AMCId"];
                     rowTrailCommTable["FundId"] = folioRow["FundId"];
                     rowTrailCommTable["Units"] = folioRow["Units"];
+                    rowTrailCommTable["NAV"] = folioRow["NAV"];
                     rowTrailCommTable["SaleChanID"] = folioRow["SaleChanID"];     
                     rowTrailCommTable["TranDate"] = rowTran["TranDate"];
                     rowTrailCommTable["TrailUnit"] = rowTran["BalanceUnits"];
@@ -343,7 +344,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 trailDays = tempSpan.Days + 1;
                             }
                             rowTrailCommTable["TrailFor"] = trailDays;
-                            unitsAgeDays = CalculateUnitsAgeDays(Convert.ToDateTime(rowTran["TranDate"]), Convert.ToDateTime(startDate), trailDays);
+                            // Aged from the lot's purchase date to the remainder's date, plus its trail days.
+                            unitsAgeDays = CalculateUnitsAgeDays(Convert.ToDateTime(rowTran["TranDate"]), Convert.ToDateTime(rowRedeem["TranDate"]), trailDays);
                             rowTrailCommTable["UnitsAgeDays"] = unitsAgeDays;
                             commRate = GetCommissionRate(Convert.ToInt32(folioRow["FundId"]), Convert.ToInt32(folioRow["SaleChanID"]), Convert.ToInt32(rowTran["TranTypeId"]), unitsAgeDays, Convert.ToDateTime(rowRedeem["TranDate"]));
                             // Here a zero rate is always skipped, whatever the include-zero
@@ -510,7 +512,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             }
                             else
                             {
-                                greaterRows[innerIndex]["BalanceDateUpto"] = outwardTable.Rows[outwardIndex]["TranDate"];
+                                // Used up exactly: a lot already split keeps its own end date, and
+                                // its newest remainder row (the last row, as above) ends here.
+                                (greaterRows[innerIndex]["BalanceDateUpto"] == System.DBNull.Value ? greaterRows[innerIndex] : redemptionTable.Rows[redemptionTable.Rows.Count - 1])["BalanceDateUpto"] = outwardTable.Rows[outwardIndex]["TranDate"];
                             }
                             tempUnits = balanceUnits;
                             balanceUnits = 0;
@@ -518,9 +522,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         else
                         {
                             // A lot smaller than the redemption is used up entirely on the
-                            // redemption date, and what is left of the redemption moves on to the
-                            // next lot.
-                            greaterRows[innerIndex]["BalanceDateUpto"] = outwardTable.Rows[outwardIndex]["TranDate"];
+                            // redemption date (its newest remainder row, if split before), and what
+                            // is left of the redemption moves on to the next lot.
+                            (greaterRows[innerIndex]["BalanceDateUpto"] == System.DBNull.Value ? greaterRows[innerIndex] : redemptionTable.Rows[redemptionTable.Rows.Count - 1])["BalanceDateUpto"] = outwardTable.Rows[outwardIndex]["TranDate"];
                             balanceUnits = balanceUnits - balance;
                             tempUnits = balance;
                         }
