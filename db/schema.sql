@@ -138,7 +138,8 @@ INSERT INTO TranType VALUES
 
 -- Units and Amount are positive; a reversal is a row of the same type with both negated and
 -- ReveTranID naming the transaction it reverses. SaleChanID and BranID: the sales channel and
--- branch that brought it.
+-- branch that brought it. SystID: the SIP (SIPID, type 3) or STP (STPID, types 7 and 8) it is an
+-- instalment of.
 CREATE TABLE Transactions (
     TranID int PRIMARY KEY,
     FoliID int NOT NULL REFERENCES Folio,
@@ -150,7 +151,8 @@ CREATE TABLE Transactions (
     Amount numeric NOT NULL,
     BranID int REFERENCES Branch,
     SaleChanID int REFERENCES SalesChannel,
-    ReveTranID int REFERENCES Transactions
+    ReveTranID int REFERENCES Transactions,
+    SystID int
 );
 
 -- Each transaction with its type, folio, investor, group (DistID: the distributor whose books
@@ -174,6 +176,89 @@ JOIN AMC a ON a.AMCID = fu.AMCID;
 -- == Holdings, fund and deposit reports ==
 
 -- == SIP, STP and SWP registrations ==
+
+-- A SIP: Amount into FundID through FoliID (the investor is the folio's), Frequency 'Monthly' or
+-- 'Quarterly', on day SIPDay of the month (the month's last day where it is shorter), from
+-- StarDate to EndDate; registered on RegiDate.
+CREATE TABLE SIPRegistration (
+    SIPID int PRIMARY KEY,
+    FoliID int NOT NULL REFERENCES Folio,
+    FundID int NOT NULL REFERENCES Fund,
+    Amount numeric NOT NULL,
+    Frequency text NOT NULL,
+    SIPDay int NOT NULL,
+    StarDate date NOT NULL,
+    EndDate date NOT NULL,
+    RegiDate date NOT NULL
+);
+
+-- An STP: Amount moved from FundID to ToFundID within FoliID, Frequency as a SIP's.
+CREATE TABLE STPRegistration (
+    STPID int PRIMARY KEY,
+    FoliID int NOT NULL REFERENCES Folio,
+    FundID int NOT NULL REFERENCES Fund,
+    ToFundID int NOT NULL REFERENCES Fund,
+    Amount numeric NOT NULL,
+    Frequency text NOT NULL,
+    StarDate date NOT NULL,
+    EndDate date NOT NULL
+);
+
+-- An SWP: Amount withdrawn from FundID through FoliID.
+CREATE TABLE SWPRegistration (
+    SWPID int PRIMARY KEY,
+    FoliID int NOT NULL REFERENCES Folio,
+    FundID int NOT NULL REFERENCES Fund,
+    Amount numeric NOT NULL,
+    Frequency text NOT NULL,
+    StarDate date NOT NULL,
+    EndDate date NOT NULL
+);
+
+-- Each SIP with its folio, investor, group (DistID), fund and AMC.
+CREATE VIEW SIPView AS
+SELECT s.SIPID, s.FoliID, s.FundID, s.Amount, s.Frequency, s.SIPDay, s.StarDate, s.EndDate,
+       s.RegiDate, f.FoliNumb, f.MembID, m.MembName, m.MembInde, g.GrouID, g.GrouCode,
+       g.GrouName, g.DistID, fu.AMCID, a.AMCName, fu.FundName
+FROM SIPRegistration s
+JOIN Folio f ON f.FoliID = s.FoliID
+JOIN Member m ON m.MembID = f.MembID
+JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN Fund fu ON fu.FundID = s.FundID
+JOIN AMC a ON a.AMCID = fu.AMCID;
+
+-- Each instalment a SIP falls due (DueDate, from StarDate to EndDate) and ReceTranID, the first
+-- unreversed SIP transaction of that SIP dated from DueDate to before the next instalment's due
+-- date (the last instalment: one Frequency later); NULL where none was received.
+CREATE VIEW SIPInstalment AS
+SELECT d.SIPID, d.DueDate,
+       (SELECT t.TranID FROM Transactions t
+        WHERE t.SystID = d.SIPID AND t.TranTypeID = 3 AND t.ReveTranID IS NULL
+          AND t.TranDate >= d.DueDate AND t.TranDate < d.NextDueDate
+          AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID)
+        ORDER BY t.TranDate, t.TranID LIMIT 1) AS ReceTranID
+FROM (SELECT s.SIPID, i.DueDate,
+             LEAD(i.DueDate, 1, (i.DueDate + i.Step)::date) OVER (PARTITION BY s.SIPID ORDER BY i.DueDate) AS NextDueDate
+      FROM SIPRegistration s
+      CROSS JOIN LATERAL (
+          SELECT (mon + (LEAST(s.SIPDay, EXTRACT(DAY FROM mon + interval '1 month' - interval '1 day')::int) - 1)
+                  * interval '1 day')::date AS DueDate, st.Step
+          FROM (SELECT CASE s.Frequency WHEN 'Quarterly' THEN interval '3 months' ELSE interval '1 month' END AS Step) st,
+               generate_series(date_trunc('month', s.StarDate::timestamp), s.EndDate::timestamp, st.Step) mon) i
+      WHERE i.DueDate BETWEEN s.StarDate AND s.EndDate) d;
+
+-- Each STP with its folio, investor, group (DistID), AMC and both funds.
+CREATE VIEW STPView AS
+SELECT s.STPID, s.FoliID, s.FundID, s.ToFundID, s.Amount, s.Frequency, s.StarDate, s.EndDate,
+       f.FoliNumb, f.MembID, m.MembName, g.GrouName, g.DistID, a.AMCName,
+       fu.FundName AS FromFundName, tf.FundName AS ToFundName
+FROM STPRegistration s
+JOIN Folio f ON f.FoliID = s.FoliID
+JOIN Member m ON m.MembID = f.MembID
+JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN Fund fu ON fu.FundID = s.FundID
+JOIN Fund tf ON tf.FundID = s.ToFundID
+JOIN AMC a ON a.AMCID = fu.AMCID;
 
 -- == Trail and upfront commission ==
 

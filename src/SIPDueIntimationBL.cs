@@ -205,9 +205,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 add1["Sequence"] = 0;
                                 dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
 
-                                // Unlike the other groupings, this count includes the header row
-                                // just added, so a fund house with only one detail row still gets
-                                // a total row.
+                                // The header row just added has no AMCID, so as in the other
+                                // groupings only detail rows count: a fund house with one detail
+                                // row gets no total row.
                                 if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"]).Length > 1)
                                 {
                                     add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();

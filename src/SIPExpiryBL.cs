@@ -66,9 +66,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 double creditAmt = 0;
                                 double debitAmout = 0;
                                 double absret = 0;
-                                // The null check is made on DebitAmount, but the value read is
-                                // MarketValue.
-                                double amt= dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["MarketValue"]);
+                                // The amount redeemed; none gives 0.
+                                double amt= dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"]);
                                 debitAmout = dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["CreditAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["CreditAmount"]);
                                 double Actualamt = Math.Round(Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["MarketValue"].ToString()), 0);
                                 int sAMCid = Convert.ToInt32(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["AMCID"]);

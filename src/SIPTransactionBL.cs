@@ -60,7 +60,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             string sLogPath = System.Configuration.ConfigurationSettings.AppSettings["WMTempLog"].ToString();
             // The file name uses only the millisecond part of the current time (0 to 999), so two
             // runs can reuse the same name and the later run overwrites the earlier log.
-            string sFullFilePath = sLogPath + "\\" + "ErrorLog_SIPTransactionList_" + Convert.ToString(DateTime.Now.Millisecond) + ".txt";
+            string sFullFilePath = System.IO.Path.Combine(sLogPath, "ErrorLog_SIPTransactionList_" + Convert.ToString(DateTime.Now.Millisecond) + ".txt");
 
             try
             {

@@ -37,6 +37,14 @@ namespace Bralerio.AppServices.DataAccess.DALFactory.VMGold.MF
             return new ReportDAL(dataLibrary, reOffice.ToString());
         }
 
+        /// <summary>
+        /// Gives the data layer object of CommonLibBL's sub-queries.
+        /// </summary>
+        public IProcessReportDataEx GetCommonLibDAL()
+        {
+            return new ReportDAL(dataLibrary, "CommonLib");
+        }
+
         #endregion
     }
 }

@@ -1,0 +1,9 @@
+-- SIPSTPBL: the STPs of distributor @DistID's investors starting @StartDate to @EndDate.
+--@ GetMainReportData sipstpTable
+SELECT STPID AS "STPID", GrouName AS "GrouName", MembName AS "MembName", FoliNumb AS "FoliNumb",
+       AMCName AS "AMCName", FromFundName AS "FromFund", ToFundName AS "ToFund", Amount AS "Amount",
+       Frequency AS "Frequency", StarDate AS "StarDate", EndDate AS "EndDate"
+FROM STPView
+WHERE DistID = @DistID::int
+  AND StarDate BETWEEN @StartDate::date AND @EndDate::date
+ORDER BY StarDate, GrouName, MembName, STPID;
