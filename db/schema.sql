@@ -162,10 +162,13 @@ CREATE TABLE Transactions (
 );
 
 -- Each transaction with its type, folio, investor, group (DistID: the distributor whose books
--- hold the investor), fund and AMC, as most reports read them.
+-- hold the investor), fund and AMC, as most reports read them. IsReve: 1 where the transaction
+-- is a reversal or has been reversed.
 CREATE VIEW TransactionView AS
 SELECT t.TranID, t.FoliID, t.FundID, t.TranTypeID, t.TranDate, t.Units, t.NAV, t.Amount,
-       t.BranID, t.SaleChanID, t.ReveTranID, tt.TranType, tt.UnitSign,
+       t.BranID, t.SaleChanID, t.ReveTranID, t.BrokFromID, t.SystID, tt.TranType, tt.UnitSign,
+       (t.ReveTranID IS NOT NULL
+        OR EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID))::int AS IsReve,
        f.FoliNumb, f.MembID, m.MembName, m.ShorName, m.MembInde, m.AddrID,
        g.GrouID, g.GrouCode, g.GrouName, g.DistID,
        fu.AMCID, a.AMCName, a.AMCShorName, fu.FundName, fu.FundShorName
@@ -268,10 +271,9 @@ JOIN AMC a ON a.AMCID = fu.AMCID;
 -- date (the last instalment: one Frequency later); NULL where none was received.
 CREATE VIEW SIPInstalment AS
 SELECT d.SIPID, d.DueDate,
-       (SELECT t.TranID FROM Transactions t
-        WHERE t.SystID = d.SIPID AND t.TranTypeID = 3 AND t.ReveTranID IS NULL
+       (SELECT t.TranID FROM TransactionView t
+        WHERE t.SystID = d.SIPID AND t.TranTypeID = 3 AND t.IsReve = 0
           AND t.TranDate >= d.DueDate AND t.TranDate < d.NextDueDate
-          AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID)
         ORDER BY t.TranDate, t.TranID LIMIT 1) AS ReceTranID
 FROM (SELECT s.SIPID, i.DueDate,
              LEAD(i.DueDate, 1, (i.DueDate + i.Step)::date) OVER (PARTITION BY s.SIPID ORDER BY i.DueDate) AS NextDueDate
@@ -367,13 +369,11 @@ CREATE TABLE ServiceTaxRate (
 CREATE VIEW TrailTransactionView AS
 SELECT t.TranID, t.FoliID, t.FundID, t.AMCID, t.TranTypeID, t.TranDate, t.Units, t.UnitSign,
        t.FoliNumb, t.MembID, t.MembName, t.ShorName, t.AMCName, t.FundName, t.FundShorName,
-       t.DistID, d.DistName, d.ARN, t.BranID, t.SaleChanID, s.ChanName, x.BrokFromID
+       t.DistID, d.DistName, d.ARN, t.BranID, t.SaleChanID, s.ChanName, t.BrokFromID
 FROM TransactionView t
-JOIN Transactions x ON x.TranID = t.TranID
 JOIN Distributor d ON d.DistID = t.DistID
 LEFT JOIN SalesChannel s ON s.SaleChanID = t.SaleChanID
-WHERE t.UnitSign <> 0 AND t.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID);
+WHERE t.UnitSign <> 0 AND t.IsReve = 0;
 
 -- Each purchase and SIP instalment (a reversal negative) with the upfront brokerage receivable
 -- from the AMC at the fund's rate in force on its date, and that payable to its sales channel
@@ -381,7 +381,7 @@ WHERE t.UnitSign <> 0 AND t.ReveTranID IS NULL
 CREATE VIEW UpfrontBrokerageView AS
 SELECT t.TranID, t.TranDate, t.TranType, t.Units, t.NAV, t.Amount, t.DistID, t.GrouName,
        t.MembName, t.FoliNumb, t.AMCID, t.AMCName, t.FundName, t.SaleChanID, s.ChanCode,
-       s.ChanName, b.BranName, r.CalcOn, COALESCE(r.BrokRate, 0) AS BrokRate,
+       s.ChanName, b.BranName, t.IsReve, r.CalcOn, COALESCE(r.BrokRate, 0) AS BrokRate,
        ROUND(CASE WHEN r.CalcOn = 2 THEN t.Units * t.NAV ELSE t.Amount END
              * COALESCE(r.BrokRate, 0) / 100, 2) AS Brokerage,
        COALESCE(p.BrokRate, 0) AS PayRate,

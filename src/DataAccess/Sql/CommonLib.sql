@@ -31,8 +31,7 @@ JOIN Transactions t ON t.TranID = v.TranID
 WHERE v.FoliID = @FoliID::int
   AND v.FundID = @FundID::int
   AND v.UnitSign = 1
-  AND v.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = v.TranID)
+  AND v.IsReve = 0
   AND v.TranDate <= @SIPEndDate::date
 ORDER BY v.FoliID, v.FundID, v.TranDate, v.TranID;
 --@ InwardOutwardTransForActiveSIP OutwardTable
@@ -44,7 +43,6 @@ FROM TransactionView v
 WHERE v.FoliID = @FoliID::int
   AND v.FundID = @FundID::int
   AND (v.UnitSign = -1 OR v.TranTypeID = 11)
-  AND v.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = v.TranID)
+  AND v.IsReve = 0
   AND v.TranDate <= @SIPEndDate::date
 ORDER BY v.FoliID, v.FundID, v.TranDate, v.TranID;

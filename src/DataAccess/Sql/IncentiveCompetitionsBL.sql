@@ -29,6 +29,5 @@ WHERE c.InceID = @inceId::int
   AND t.TranTypeID IN (1, 3)
   AND t.TranDate BETWEEN @fromDate::date AND @toDate::date
   AND t.Amount >= @minApplSize::int
-  AND t.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID)
+  AND t.IsReve = 0
 ORDER BY t.TranDate, t.TranID;

@@ -10,7 +10,7 @@ SELECT v.TranID AS "TranID", v.TranDate AS "TranDate", v.FoliID AS "FoliID", v.F
        fc.FundCateDesc AS "FundCateDesc", v.TranType AS "TranType", v.TranTypeID AS "TranTypeID",
        NULL::text AS "ManaName", v.DistID AS "DistID", d.DistName AS "DistName",
        v.Units AS "Units", v.Amount AS "Amount",
-       EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = v.TranID) AS "IsReve"
+       v.IsReve AS "IsReve"
 FROM TransactionView v
 JOIN Fund fu ON fu.FundID = v.FundID
 LEFT JOIN FundCategory fc ON fc.FundCateID = fu.FundCateID
@@ -28,7 +28,7 @@ SELECT v.TranID AS "TranID", o.TranDate AS "TranDate", v.FoliID AS "FoliID", v.F
        v.MembInde AS "MembInde", fu.FundClasID AS "FundClasID", fu.FundCateID AS "FundCateID",
        fc.FundCateDesc AS "FundCateDesc", v.TranType AS "TranType", v.TranTypeID AS "TranTypeID",
        NULL::text AS "ManaName", v.DistID AS "DistID", d.DistName AS "DistName",
-       v.Units AS "Units", -v.Amount AS "Amount", true AS "IsReve"
+       v.Units AS "Units", -v.Amount AS "Amount", 1 AS "IsReve"
 FROM TransactionView v
 JOIN Transactions o ON o.TranID = v.ReveTranID
 JOIN Fund fu ON fu.FundID = v.FundID

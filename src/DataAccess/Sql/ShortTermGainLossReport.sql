@@ -31,8 +31,7 @@ WHERE v.DistID = @DistID::int
   AND v.UnitSign = -1
   AND v.TranDate BETWEEN @StartDate::date AND @EndDate::date
   AND t.TranLoadAmou > 0
-  AND v.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = v.TranID)
+  AND v.IsReve = 0
 ORDER BY v.MembID, v.FoliID, v.TranDate, v.TranID;
 --@ main TurnOverRatio
 SELECT v.MembID AS "MembID", v.MembName AS "MembName",
@@ -58,8 +57,7 @@ LEFT JOIN LATERAL (SELECT SUM(x.Units) AS Units FROM TransactionView x JOIN Tran
                      AND COALESCE(xt.TranLoadAmou, 0) = 0) o ON true
 WHERE v.FoliID = @FolioID::int
   AND v.UnitSign = 1
-  AND v.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = v.TranID)
+  AND v.IsReve = 0
 ORDER BY v.FundID, v.TranDate, v.TranID;
 --@ load LoadData
 SELECT el.Load AS "Load", el.ExemPerc AS "ExemPerc",
@@ -83,7 +81,6 @@ WHERE v.DistID = @DistID::int
   AND v.UnitSign = -1
   AND v.TranDate BETWEEN @StartDate::date AND @EndDate::date
   AND t.TranLoadAmou > 0
-  AND v.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = v.TranID)
+  AND v.IsReve = 0
 GROUP BY v.MembID, v.FoliID, v.FundID, v.GrouName, v.MembName, v.FoliNumb, v.FundName, v.TranDate, n.NAV
 ORDER BY v.MembID, v.FoliID, v.FundID, v.TranDate;

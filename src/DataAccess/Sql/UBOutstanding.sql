@@ -9,6 +9,6 @@ FROM (SELECT u.*, COALESCE((SELECT SUM(Amount) FROM UBReceipt
                             WHERE TranID = u.TranID AND RecDate <= @EndDate::date), 0) AS Received
       FROM UpfrontBrokerageView u
       WHERE u.DistID = @DistID::int AND u.TranDate BETWEEN @StartDate::date AND @EndDate::date
-        AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = u.TranID)) o
+        AND u.IsReve = 0) o
 WHERE Received < Brokerage
 ORDER BY AMCName, TranDate, TranID;

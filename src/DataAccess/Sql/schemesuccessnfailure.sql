@@ -31,11 +31,10 @@ WHERE IncePayaID = @IncePayaID::int
 --@ GetBusinessDone REApplicationTable
 -- One row per purchase or SIP instalment the channel brought, neither a reversal nor reversed.
 SELECT t.Amount AS "Amount"
-FROM Transactions t
+FROM TransactionView t
 WHERE t.SaleChanID = @SaleChanID::int
   AND t.TranTypeID IN (1, 3)
   AND t.TranDate BETWEEN @FromDate::date AND @ToDate::date
   AND t.Amount >= @MinApplSize::int
-  AND t.ReveTranID IS NULL
-  AND NOT EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID)
+  AND t.IsReve = 0
 ORDER BY t.TranDate, t.TranID;
