@@ -656,8 +656,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// <summary>
         /// Fills the phone fields from the address's phone rows. 'R' rows give area code, number
         /// and extension, and 'C' rows give the mobile number. In each case the row with IsDefault
-        /// set sorts first. When no 'R' row exists the first three ref values are left as passed
-        /// in.
+        /// set sorts first. Where there is no 'R' row the first three become empty strings.
         /// </summary>
         private void GetTelePhoneNumbers(int addrID,
             ref string areaCode,
@@ -681,6 +680,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         areaCode = Convert.ToString(sortedRow[0]["AreaCode"]);
                         teleNumber = Convert.ToString(sortedRow[0]["TeleNo"]);
                         extn = Convert.ToString(sortedRow[0]["Extension"]);
+                    }
+                    else
+                    {
+                        areaCode = teleNumber = extn = "";
                     }
                     sortedRow = addrTeleDs.Tables[0].Select(" ID = 'C'", " IsDefault DESC ");
                     // The mobile number becomes an empty string when there is no 'C' row.

@@ -109,12 +109,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         //Kind of reward
                         if (shortage != 0)
                         {
-                            // RewaInceType 2 is a kind reward stored as text, 1 is an amount;
-                            // rewaqual is not reset between rows, so for type 2 it keeps the value
-                            // of an earlier row.
+                            // RewaInceType 2 is a kind reward stored as text, with no amount;
+                            // 1 is an amount.
                             if (Convert.ToInt32(inceRow["RewaInceType"]) == 2)
                             {
                                 inceRow["RewaQualKind"] = GetKindTypeRewardQualifi(shortage, inceRow, dsReward.Tables[0]);
+                                rewaqual = 0;
                             }
                             else if (Convert.ToInt32(inceRow["RewaInceType"]) == 1)
                             {

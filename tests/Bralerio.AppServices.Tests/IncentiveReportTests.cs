@@ -13,14 +13,15 @@ namespace Bralerio.AppServices.Tests
     {
         /// <summary>
         /// Distributor 1's sales channels: 1 (phones at address 1) brought six applications in
-        /// 2024-Q1 (1000, 2000, 3000, 5000, 5000, 5000) and one after it; 2 (address 2, no phones)
-        /// brought one of 500.
+        /// 2024-Q1 (1000, 2000, 3000, 5000, 5000, 5000) and one after it; 2 (address 2, a mobile
+        /// only) brought one of 500.
         /// </summary>
         private const string Channels = @"
 INSERT INTO ChannelType VALUES (1, 'Sub-broker');
 INSERT INTO SalesChannelGroup VALUES (1, 'West');
 INSERT INTO SalesChannel VALUES (1, 1, 'SB01', 'Ravi Kumar', 'Ravi', 1, 1, 1), (2, 1, 'SB02', 'Meena Iyer', 'Meena', 1, 1, 2);
-INSERT INTO Telephone VALUES (1, 'R', 0, '020', '1111', NULL), (1, 'R', 1, '022', '2222', '12'), (1, 'C', 0, NULL, '98200', NULL);
+INSERT INTO Telephone VALUES (1, 'R', 0, '020', '1111', NULL), (1, 'R', 1, '022', '2222', '12'), (1, 'C', 0, NULL, '98200', NULL),
+    (2, 'C', 0, NULL, '98300', NULL);
 INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, Amount, SaleChanID) VALUES
     (21, 2, 2, 1, '2024-01-02', 1, 1000, 1), (22, 2, 2, 1, '2024-01-03', 1, 2000, 1), (23, 2, 2, 3, '2024-01-04', 1, 3000, 1),
     (24, 2, 2, 1, '2024-01-05', 1, 5000, 1), (25, 2, 2, 1, '2024-01-06', 1, 5000, 1), (26, 2, 2, 1, '2024-01-07', 1, 5000, 1),
@@ -69,8 +70,8 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
             DataTable table = member.DataSource.Tables["REInceCompTable"];
             Assert.Equal(new object[] { 1, 2 }, Db.Column(table, "InceID"));
             Assert.Equal(new object[] { 5, 15000 }, Db.Column(table, "BusinessDone"));
-            // 4 applications at 10 and the 5th at 20.
-            Assert.Equal(60m, table.Rows[0]["RewaQual"]);
+            // 4 applications at 10 and the 5th at 20; no amount in kind.
+            Assert.Equal(new object[] { 60m, 0m }, Db.Column(table, "RewaQual"));
             Assert.Equal("Watch", table.Rows[1]["RewaQualKind"]);
             Assert.Equal(new object[] { 8, 20000 }, Db.Column(table, "NextLevel"));
             Assert.Equal(new object[] { 4, 5001 }, Db.Column(table, "ShorNextSlab"));
@@ -95,7 +96,8 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
             // 4 applications at 100 and 2 at 150.
             Assert.Equal(new object[] { 700m, 0m, 0m, 0m }, Db.Column(table, "RewaQual"));
             Assert.Equal(new object[] { System.DBNull.Value, System.DBNull.Value, "Pen", "" }, Db.Column(table, "RewaQualKind"));
-            // Channel 2 under scheme 2's first slab gets its own next level, not channel 1's.
+            // Channel 2 under scheme 2's first slab gets its own next level and, with no landline,
+            // no phone of channel 1's.
             Assert.Equal(new object[] { 9, 1, 30001, 5001 }, Db.Column(table, "NextLevel"));
             Assert.Equal(new object[] { 3, 1, 9001, 4501 }, Db.Column(table, "ShorNextSlab"));
             Assert.Equal(new object[] { "200 per application from application no. 3", "100 per application from application no. 1", "Watch", "Pen" },
