@@ -118,6 +118,15 @@ CREATE TABLE Folio (
     FoliNumb text NOT NULL
 );
 
+-- Each folio with its investor and the investor's group (DistID: the distributor whose books
+-- hold the investor).
+CREATE VIEW FolioView AS
+SELECT f.FoliID, f.FoliNumb, f.AMCID, f.MembID, m.MembName, m.ShorName, m.MembInde, m.AddrID,
+       g.GrouID, g.GrouCode, g.GrouName, g.DistID
+FROM Folio f
+JOIN Member m ON m.MembID = f.MembID
+JOIN InvestorGroup g ON g.GrouID = m.GrouID;
+
 -- UnitSign: +1 where the type brings units in, -1 where it takes them out, 0 where neither.
 CREATE TABLE TranType (
     TranTypeID int PRIMARY KEY,
@@ -169,14 +178,12 @@ SELECT t.TranID, t.FoliID, t.FundID, t.TranTypeID, t.TranDate, t.Units, t.NAV, t
        t.BranID, t.SaleChanID, t.ReveTranID, t.BrokFromID, t.SystID, tt.TranType, tt.UnitSign,
        (t.ReveTranID IS NOT NULL
         OR EXISTS (SELECT 1 FROM Transactions r WHERE r.ReveTranID = t.TranID))::int AS IsReve,
-       f.FoliNumb, f.MembID, m.MembName, m.ShorName, m.MembInde, m.AddrID,
-       g.GrouID, g.GrouCode, g.GrouName, g.DistID,
+       f.FoliNumb, f.MembID, f.MembName, f.ShorName, f.MembInde, f.AddrID,
+       f.GrouID, f.GrouCode, f.GrouName, f.DistID,
        fu.AMCID, a.AMCName, a.AMCShorName, fu.FundName, fu.FundShorName
 FROM Transactions t
 JOIN TranType tt ON tt.TranTypeID = t.TranTypeID
-JOIN Folio f ON f.FoliID = t.FoliID
-JOIN Member m ON m.MembID = f.MembID
-JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN FolioView f ON f.FoliID = t.FoliID
 JOIN Fund fu ON fu.FundID = t.FundID
 JOIN AMC a ON a.AMCID = fu.AMCID;
 
@@ -257,12 +264,10 @@ CREATE TABLE SWPRegistration (
 -- Each SIP with its folio, investor, group (DistID), fund and AMC.
 CREATE VIEW SIPView AS
 SELECT s.SIPID, s.FoliID, s.FundID, s.Amount, s.Frequency, s.SIPDay, s.StarDate, s.EndDate,
-       s.RegiDate, f.FoliNumb, f.MembID, m.MembName, m.MembInde, g.GrouID, g.GrouCode,
-       g.GrouName, g.DistID, fu.AMCID, a.AMCName, fu.FundName
+       s.RegiDate, f.FoliNumb, f.MembID, f.MembName, f.MembInde, f.GrouID, f.GrouCode,
+       f.GrouName, f.DistID, fu.AMCID, a.AMCName, fu.FundName
 FROM SIPRegistration s
-JOIN Folio f ON f.FoliID = s.FoliID
-JOIN Member m ON m.MembID = f.MembID
-JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN FolioView f ON f.FoliID = s.FoliID
 JOIN Fund fu ON fu.FundID = s.FundID
 JOIN AMC a ON a.AMCID = fu.AMCID;
 
@@ -288,12 +293,10 @@ FROM (SELECT s.SIPID, i.DueDate,
 -- Each STP with its folio, investor, group (DistID), AMC and both funds.
 CREATE VIEW STPView AS
 SELECT s.STPID, s.FoliID, s.FundID, s.ToFundID, s.Amount, s.Frequency, s.StarDate, s.EndDate,
-       f.FoliNumb, f.MembID, m.MembName, g.GrouName, g.DistID, a.AMCName,
+       f.FoliNumb, f.MembID, f.MembName, f.GrouName, f.DistID, a.AMCName,
        fu.FundName AS FromFundName, tf.FundName AS ToFundName
 FROM STPRegistration s
-JOIN Folio f ON f.FoliID = s.FoliID
-JOIN Member m ON m.MembID = f.MembID
-JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN FolioView f ON f.FoliID = s.FoliID
 JOIN Fund fu ON fu.FundID = s.FundID
 JOIN Fund tf ON tf.FundID = s.ToFundID
 JOIN AMC a ON a.AMCID = fu.AMCID;
@@ -405,12 +408,10 @@ SELECT 'Upfront' AS CommType, r.RecDate, r.Amount, t.DistID, t.AMCID, t.AMCName,
 FROM UBReceipt r
 JOIN TransactionView t ON t.TranID = r.TranID
 UNION ALL
-SELECT 'Trail', r.RecDate, r.Amount, g.DistID, fu.AMCID, a.AMCName, fu.FundName,
-       f.FoliNumb, m.MembName, r.SaleChanID
+SELECT 'Trail', r.RecDate, r.Amount, f.DistID, fu.AMCID, a.AMCName, fu.FundName,
+       f.FoliNumb, f.MembName, r.SaleChanID
 FROM TrailReceipt r
-JOIN Folio f ON f.FoliID = r.FoliID
-JOIN Member m ON m.MembID = f.MembID
-JOIN InvestorGroup g ON g.GrouID = m.GrouID
+JOIN FolioView f ON f.FoliID = r.FoliID
 JOIN Fund fu ON fu.FundID = r.FundID
 JOIN AMC a ON a.AMCID = fu.AMCID;
 
