@@ -33,8 +33,8 @@ namespace Bralerio.Shared.DataAccess
 
         /// <summary>
         /// Runs one statement and fills its rows into a new table of that name, with a plain
-        /// adapter fill (no keys or constraints). Each parameter whose @Name the statement
-        /// uses is bound; the others are not.
+        /// adapter fill (no keys or constraints). Each @Name the statement uses is bound to the
+        /// parameter of that name, or to null where the run has none; other parameters are not bound.
         /// </summary>
         public void FillDataSet(DataSet dataSet, string tableName, string commandText, ProcessParameters parameters)
         {
@@ -46,9 +46,9 @@ namespace Bralerio.Shared.DataAccess
                 {
                     string name = match.Groups[1].Value;
                     ProcessParameter parameter = parameters == null ? null : parameters.Item(name);
-                    if (parameter != null && !boundNames.Contains(name))
+                    if (!boundNames.Contains(name))
                     {
-                        command.Parameters.AddWithValue(name, parameter.Value ?? DBNull.Value);
+                        command.Parameters.AddWithValue(name, parameter == null ? DBNull.Value : parameter.Value ?? DBNull.Value);
                         boundNames.Add(name);
                     }
                 }
