@@ -143,7 +143,8 @@ INSERT INTO BrokerChange VALUES (1, '2024-02-10', 'ARN-5005', 'ARN-1001'), (2, '
         [Fact]
         public void ExceptionReportBLListsTheTransactionsWhoseAmountIsOffUnitsTimesNAVByMoreThanARupee()
         {
-            Db.Reset(Rows);
+            Db.Reset(Rows + @"INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, NAV, Amount)
+                VALUES (11, 1, 1, 11, '2024-02-20', 0, 10, 40);");
 
             DataMember member = Db.Single(new ExceptionReportBL(Db.DataLib).ProcessData(Period()));
 
