@@ -38,8 +38,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
         /// <summary>
         /// The XIRR in percent a year of a SIP: the amounts of the folio and fund's transactions of
-        /// type tranTypeID dated startDate to endDate paid out on their dates, marketValue received
-        /// on navDate. Solved by Newton's method from 10%; 0 where there is no such transaction.
+        /// type tranTypeID dated startDate to endDate paid out on their dates, the amounts of its
+        /// unreversed outflows dated startDate to navDate received on their dates, and marketValue
+        /// received on navDate. Solved by Newton's method from 10%; 0 where there is no such flow.
         /// </summary>
         public double GetXIRRForSIP(int amcID, int foliID, int fundID, double marketValue, DateTime navDate, int tranTypeID, DateTime startDate, DateTime endDate)
         {
@@ -55,6 +56,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 parameters.Add(new ProcessParameter("TranTypeID", tranTypeID));
                 parameters.Add(new ProcessParameter("StartDate", startDate));
                 parameters.Add(new ProcessParameter("EndDate", endDate));
+                parameters.Add(new ProcessParameter("NAVDate", navDate));
                 dtCashFlows = CreateDALInstance().ProcessReportDataEx(parameters, "XIRRCashFlows").Tables["XIRRTable"];
                 if (dtCashFlows.Rows.Count == 0)
                 {

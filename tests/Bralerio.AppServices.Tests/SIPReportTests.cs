@@ -72,8 +72,8 @@ INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, N
         {
             // SIP 1: 1000 for 100 units on the 10th of each month of 2023; 100 units redeemed for
             // 1200; the 1100 left at 12 on 2023-12-29 are worth 13200. Absolute return
-            // (13200 + 1200 - 12000) / 12000 = 20%; XIRR: r solving 13200 = sum of
-            // 1000 * (1 + r)^(days to 2023-12-29 / 365) is 20.18%. SIP 5's fund has no NAV.
+            // (13200 + 1200 - 12000) / 12000 = 20%; XIRR: r solving 13200 + 1200 * (1 + r)^(9 / 365)
+            // = sum of 1000 * (1 + r)^(days to 2023-12-29 / 365) is 41.68%. SIP 5's fund has no NAV.
             Db.Reset(@"INSERT INTO SIPRegistration VALUES (1, 1, 1, 1000, 'Monthly', 10, '2023-01-10', '2023-12-10', '2023-01-02'),
     (5, 2, 2, 1000, 'Monthly', 5, '2023-10-05', '2023-12-05', '2023-10-01');
 INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, NAV, Amount, SystID)
@@ -92,7 +92,7 @@ INSERT INTO DailyNAV VALUES (1, '2023-12-28', 11.5), (1, '2023-12-29', 12), (1, 
             Assert.Equal(new object[] { 1000m, 12000m }, Db.Column(table, "CreditAmount"));
             Assert.Equal(new object[] { "NA", "13200" }, Db.Column(table, "MarketValue"));
             Assert.Equal(new object[] { "NA", "20" }, Db.Column(table, "absRet"));
-            Assert.Equal(new object[] { "NA", "20.18" }, Db.Column(table, "XIRR"));
+            Assert.Equal(new object[] { "NA", "41.68" }, Db.Column(table, "XIRR"));
         }
 
         [Fact]

@@ -1,16 +1,17 @@
 -- CommonLib: CommonLibBL's sub-queries on one folio and fund (FoliID, FundID): XIRRCashFlows (also
--- AMCID, TranTypeID, StartDate, EndDate), BalanceUnitsBeforeDividend (MembID, DiviDate) and
--- InwardOutwardTransForActiveSIP (SIPEndDate).
+-- AMCID, TranTypeID, StartDate, EndDate, NAVDate), BalanceUnitsBeforeDividend (MembID, DiviDate)
+-- and InwardOutwardTransForActiveSIP (SIPEndDate).
 --@ XIRRCashFlows XIRRTable
 -- The amounts paid in a folio and fund of AMC AMCID by transactions of type TranTypeID dated
--- StartDate to EndDate (reversals negative).
-SELECT TranDate AS "TranDate", Amount AS "Amount"
+-- StartDate to EndDate (reversals negative), and the amounts taken out by its unreversed
+-- outflows dated StartDate to NAVDate, negative (money received).
+SELECT TranDate AS "TranDate", Amount * UnitSign AS "Amount"
 FROM TransactionView
 WHERE AMCID = @AMCID::int
   AND FoliID = @FoliID::int
   AND FundID = @FundID::int
-  AND TranTypeID = @TranTypeID::int
-  AND TranDate BETWEEN @StartDate::date AND @EndDate::date
+  AND (TranTypeID = @TranTypeID::int AND TranDate BETWEEN @StartDate::date AND @EndDate::date
+       OR UnitSign = -1 AND IsReve = 0 AND TranDate BETWEEN @StartDate::date AND @NAVDate::date)
 ORDER BY TranDate, TranID;
 --@ BalanceUnitsBeforeDividend BalanceUnitsTable
 -- The units member MembID held in the folio and fund before DiviDate.
