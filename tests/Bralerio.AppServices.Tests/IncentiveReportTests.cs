@@ -47,7 +47,8 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
         public void IncentiveCompetitionsBLGivesBusinessRewardAndNextSlabOfTheOfferersCompetitions()
         {
             // Applications into AMC 1's funds: 1000, 2000, 3000 (SIP), 4000 (SIP), 5000; not the
-            // reversed 6000, AMC 2's, distributor 2's, a redemption or one after the period.
+            // reversed 6000, AMC 2's, distributor 2's, a redemption or one after the period. Only
+            // 2000 came through principal broker 1, the offerer of competition 3.
             Db.Reset(@"INSERT INTO IncentiveCompetition VALUES
                 (1, 1, 'Sunrise cash', 1, 1, '2024-01-01', '2024-03-31', 1, 1, 1, 2, NULL, NULL),
                 (2, 1, 'Sunrise gifts', 1, 1, '2024-01-01', '2024-03-31', 2, 2, NULL, 1, NULL, NULL),
@@ -61,7 +62,8 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
                 (5, 1, 1, 1, '2024-03-01', 1, 5000, NULL), (6, 1, 1, 1, '2024-03-05', 1, 6000, NULL),
                 (7, 1, 1, 1, '2024-03-06', -1, -6000, 6), (8, 2, 2, 1, '2024-01-15', 1, 7000, NULL),
                 (9, 3, 1, 1, '2024-01-15', 1, 8000, NULL), (10, 1, 1, 2, '2024-02-15', 1, 9000, NULL),
-                (11, 1, 1, 1, '2024-04-02', 1, 10000, NULL);");
+                (11, 1, 1, 1, '2024-04-02', 1, 10000, NULL);
+            UPDATE Transactions SET BrokFromID = 1 WHERE TranID = 2;");
 
             DataMember member = Db.Single(new IncentiveCompetitionsBL(Db.DataLib).ProcessData(Quarter("offerer", 1)));
 
@@ -77,6 +79,10 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
             Assert.Equal(new object[] { 4, 5001 }, Db.Column(table, "ShorNextSlab"));
             // In kind, the next slab's reward, not the top slab's.
             Assert.Equal(new object[] { "30 per application from application no. 8", "Phone" }, Db.Column(table, "RewaNextSlab"));
+
+            table = Db.Single(new IncentiveCompetitionsBL(Db.DataLib).ProcessData(Quarter("offerer", 2))).DataSource.Tables["REInceCompTable"];
+
+            Assert.Equal(new object[] { 3, 1, 5m }, new[] { table.Rows[0]["InceID"], table.Rows[0]["BusinessDone"], table.Rows[0]["RewaQual"] });
         }
 
         [Fact]

@@ -19,13 +19,14 @@ FROM IncentiveCompetitionSlab
 WHERE InceID = @inceId::int
 ORDER BY InceFrom;
 --@ GetBusinessDone REApplicationTable
--- One row per purchase or SIP instalment of the distributor's investors into the offerer's funds,
--- neither a reversal nor reversed.
+-- One row per purchase or SIP instalment of the distributor's investors into the offerer's funds
+-- (offererType 1, an AMC) or through the offerer (2, a principal broker), neither a reversal nor
+-- reversed.
 SELECT t.Amount AS "Amount"
 FROM TransactionView t
 JOIN IncentiveCompetition c ON c.DistID = t.DistID
 WHERE c.InceID = @inceId::int
-  AND t.AMCID = @offererID::int
+  AND CASE @offererType::int WHEN 2 THEN t.BrokFromID ELSE t.AMCID END = @offererID::int
   AND t.TranTypeID IN (1, 3)
   AND t.TranDate BETWEEN @fromDate::date AND @toDate::date
   AND t.Amount >= @minApplSize::int
