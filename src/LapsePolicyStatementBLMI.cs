@@ -64,6 +64,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         // matches compare whole days.
                         DateTime fromDate = Convert.ToDateTime(Convert.ToDateTime
                                 (row["AmtToBePaidBefore1"]).ToString("dd/MMM/yyyy"));
+                        DateTime commDate = Convert.ToDateTime(row["CommDate"]).Date;
+                        int dueMonths = (fromDate.Year - commDate.Year) * 12 + fromDate.Month - commDate.Month;
                         while (fromDate < Convert.ToDateTime(Convert.ToDateTime
                             (row["PremEndDate"]).ToString("dd/MMM/yyyy")))
                         {
@@ -84,10 +86,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             {
                                 modePrem = 0;
                             }
-                            // A mode step of 0 ("S") or an unknown mode never moves the date
-                            // forward, so the loop would not end for such a policy while the first
-                            // due date is before the end date.
-                            fromDate = Convert.ToDateTime(row["AmtToBePaidBefore1"]).Date.AddMonths(GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
+                            // Each later due date steps from the commencement date, so it keeps the
+                            // policy's own due day after one cut short in a shorter month. A mode
+                            // step of 0 ("S") or an unknown mode never moves the date forward, so
+                            // the loop would not end for such a policy while the first due date is
+                            // before the end date.
+                            fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
                             value++;
 
                         }

@@ -68,6 +68,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     {
                         fromDate = Convert.ToDateTime(Convert.ToDateTime
                                 (row["AmtToBePaidBefore1"]).ToString("dd/MMM/yyyy"));
+                        DateTime commDate = Convert.ToDateTime(row["CommDate"]).Date;
+                        int dueMonths = (fromDate.Year - commDate.Year) * 12 + fromDate.Month - commDate.Month;
 
                         // A first due date before StartDate stops the loop at once, so that policy
                         // shows 0 unpaid installments. Counting runs only while the date stays
@@ -88,9 +90,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             {
                                 modePrem = 0;
                             }
-                            // A 0 step ("S" or an unknown mode) leaves the date unchanged, so the
-                            // loop does not end while that date stays in range.
-                            fromDate = Convert.ToDateTime(row["AmtToBePaidBefore1"]).Date.AddMonths(GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
+                            // Each later due date steps from the commencement date, so it keeps the
+                            // policy's own due day after one cut short in a shorter month. A 0 step
+                            // ("S" or an unknown mode) leaves the date unchanged, so the loop does
+                            // not end while that date stays in range.
+                            fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
                             value++;
                         }
                         row["UnpaidPrems"] = value;

@@ -12,7 +12,7 @@ namespace Bralerio.AppServices.Tests
     /// The insurance reports and the age calculator, on one set of policies: POL-1 (2015, quarterly),
     /// POL-2 and POL-3 (2020, yearly; products taking the age last and nearest birthday), POL-4
     /// (2023, quarterly, paid to July 2023), POL-5 (an annuity), and, for distributor 2, POL-6 and
-    /// POL-7 (quarterly, due on the 31st, nothing paid).
+    /// POL-7 (quarterly, due on the 31st, paid for January 2023 only).
     /// </summary>
     public class InsuranceReportTests
     {
@@ -35,7 +35,8 @@ INSERT INTO PremiumSchedule VALUES (4, '2023-01-15', 3000), (4, '2023-04-15', 30
 INSERT INTO PremiumPayment VALUES (1, 1, '2020-12-16', 2500, '2020-12-15', 'R'), (2, 1, '2020-12-20', 10000, NULL, 'T'),
     (3, 2, '2020-12-15', 12000, '2020-12-15', 'R'), (4, 3, '2020-12-15', 12000, '2020-12-15', 'R'),
     (5, 4, '2023-01-15', 3000, '2023-01-15', 'R'), (6, 4, '2023-04-14', 3000, '2023-04-15', 'R'),
-    (7, 4, '2023-07-20', 3000, '2023-07-15', 'R'), (8, 6, '2020-12-20', 1000, '2020-12-20', 'R');
+    (7, 4, '2023-07-20', 3000, '2023-07-15', 'R'), (8, 6, '2020-12-20', 1000, '2020-12-20', 'R'),
+    (9, 7, '2023-01-31', 1000, '2023-01-31', 'R');
 INSERT INTO AnnuityPayout VALUES (5, '2020-11-15', 3000), (5, '2020-12-15', 3000), (5, '2021-01-15', 3000);
 INSERT INTO CommissionRate (RateID, SaleChanGrouID, WEFDate, AgeFrom, AgeTo, PoliYearFrom, PoliYearTo, PaymMode, CommRate, TopUpRate)
     VALUES (1, 1, '2015-01-14', 18, 40, 1, 1, 'YHQM', 25, 2), (2, 1, '2015-01-14', 0, 0, 2, 6, 'YHQM', 5, 2);";
@@ -70,13 +71,14 @@ INSERT INTO CommissionRate (RateID, SaleChanGrouID, WEFDate, AgeFrom, AgeTo, Pol
 
         /// <summary>
         /// POL-4 owes 2023-10-15 on: to its premium end (2025-01-15) 3000 + 4 x 3100; inside a window to
-        /// June 2024 3000 + 3100 + 3100. POL-7's due days on the 31st keep their place.
+        /// June 2024 3000 + 3100 + 3100. POL-7 owes 2023-04-30, 07-31 and 10-31: its due day, the 31st,
+        /// comes back after the 30th.
         /// </summary>
         [Theory]
         [InlineData("LapsePolicyStatementBLMI", "RELapsePolicyData", 1, "2023-10-01", "2023-12-31", 5, 15400)]
         [InlineData("PremiumOutstandingBLMI", "REPremOutstandingData", 1, "2023-10-01", "2024-06-30", 3, 9200)]
-        [InlineData("LapsePolicyStatementBLMI", "RELapsePolicyData", 2, "2023-01-01", "2023-01-31", 4, 4000)]
-        [InlineData("PremiumOutstandingBLMI", "REPremOutstandingData", 2, "2023-01-01", "2023-12-31", 4, 4000)]
+        [InlineData("LapsePolicyStatementBLMI", "RELapsePolicyData", 2, "2023-04-01", "2023-04-30", 3, 3000)]
+        [InlineData("PremiumOutstandingBLMI", "REPremOutstandingData", 2, "2023-01-01", "2023-12-31", 3, 3000)]
         public void UnpaidInstalmentsAreCountedAndSummed(string className, string tableName, int distID, string startDate,
             string endDate, int unpaidPrems, int totalPremium)
         {

@@ -5,7 +5,7 @@
 SELECT p.PoliKey AS "PoliKey", p.PoliNumb AS "PoliNumb", p.InsuName AS "InsuName",
        p.ProdName AS "ProdName", p.GrouName AS "GrouName", p.MembName AS "MembName",
        p.SumAssu AS "SumAssu", p.InstPrem AS "InstPrem", u.DueDate AS "AmtToBePaidBefore1",
-       p.PremEndDate AS "PremEndDate", 'MI' AS "Application", p.PaymMode AS "Payment",
+       p.PremEndDate AS "PremEndDate", 'MI' AS "Application", p.PaymMode AS "Payment", p.CommDate AS "CommDate",
        NULL::int AS "UnpaidPrems", NULL::numeric AS "TotalPremium"
 FROM PolicyView p
 JOIN LATERAL (SELECT MIN(s.DueDate) AS DueDate FROM PremiumSchedule s
