@@ -11,6 +11,12 @@ namespace Bralerio.Shared.VMGold.MF.DataAccess
     /// </summary>
     public class ShortTermGainLossDAL : ReportDAL
     {
+        #region "Variables"
+
+        private ProcessParameter startDate = null;
+
+        #endregion
+
         #region "Constructor"
 
         public ShortTermGainLossDAL(DataLib dataLib)
@@ -23,17 +29,26 @@ namespace Bralerio.Shared.VMGold.MF.DataAccess
         #region "Public Methods"
 
         /// <summary>
-        /// FolioID asks for the folio's purchase lots, FundID for the fund's exit load, ChkTranLoad 0
-        /// for the summary; any other shape for the redemptions that bore an exit load.
+        /// FolioID asks for the folio's purchase lots, as they stand at the StartDate of the last main
+        /// call (with none, after every outflow); FundID for the fund's exit load, ChkTranLoad 0 for
+        /// the summary; any other shape for the outflows of the period.
         /// </summary>
         public override DataSet ProcessReportData(ProcessParameters parameters)
         {
             string queryName = "main";
+            ProcessParameters purchaseParameters = null;
             try
             {
                 if (parameters.Item("FolioID") != null)
                 {
                     queryName = "purchases";
+                    if (startDate != null)
+                    {
+                        purchaseParameters = new ProcessParameters();
+                        purchaseParameters.Add(parameters.Item("FolioID"));
+                        purchaseParameters.Add(startDate);
+                        parameters = purchaseParameters;
+                    }
                 }
                 else if (parameters.Item("FundID") != null)
                 {
@@ -42,6 +57,10 @@ namespace Bralerio.Shared.VMGold.MF.DataAccess
                 else if (parameters.Item("ChkTranLoad") != null && Convert.ToInt32(parameters.Item("ChkTranLoad").Value) == 0)
                 {
                     queryName = "summary";
+                }
+                else
+                {
+                    startDate = parameters.Item("StartDate");
                 }
                 return ProcessReportDataEx(parameters, queryName);
             }

@@ -1,10 +1,12 @@
 -- ShortTermGainLossReport: ShortTermGainLossDAL picks the query by the parameters present. main
--- (DistID, StartDate, EndDate): distributor @DistID's investors' outflows in the period that bore an
--- exit load, by member, folio and date, and each investor's turnover in the period; purchases
--- (FolioID): the folio's purchase lots, adjUnits the units outflows without a load took from them
--- first in first out; load (FundID, DayDiff, RedeemDate, PurcDate): the fund's exit load in force
--- on PurcDate for a holding of DayDiff days, and its NAV on RedeemDate; summary (ChkTranLoad 0,
--- DistID, StartDate, EndDate): main's outflows totalled by folio, fund and date.
+-- (DistID, StartDate, EndDate): distributor @DistID's investors' outflows in the period, loaded or
+-- not, by member, folio and date, and each investor's turnover in the period; purchases (FolioID,
+-- and StartDate kept from the main call): the folio's purchase lots, adjUnits the units that the
+-- outflows dated before StartDate (without one, every outflow) took from them first in first out,
+-- SIPRegiDate the registration date of a SIP instalment's SIP; load (FundID, DayDiff, RedeemDate,
+-- PurcDate): the fund's exit load in force on PurcDate for a holding of DayDiff days, and its NAV
+-- on RedeemDate; summary (ChkTranLoad 0, DistID, StartDate, EndDate): main's outflows that bore an
+-- exit load, totalled by folio, fund and date.
 --@ main MainShortTermGainLossTable
 SELECT v.MembID AS "MembID", v.MembInde AS "MembInde", v.AMCShorName AS "AMCShorName",
        v.FundShorName AS "FundShorName", v.ShorName AS "ShorName", v.GrouID AS "GrouID",
@@ -30,7 +32,6 @@ LEFT JOIN SalesChannel sc ON sc.SaleChanID = v.SaleChanID
 WHERE v.DistID = @DistID::int
   AND v.UnitSign = -1
   AND v.TranDate BETWEEN @StartDate::date AND @EndDate::date
-  AND t.TranLoadAmou > 0
   AND v.IsReve = 0
 ORDER BY v.MembID, v.FoliID, v.TranDate, v.TranID;
 --@ main TurnOverRatio
@@ -50,11 +51,12 @@ SELECT v.TranID AS "TranID", v.FoliID AS "FoliID", v.FundID AS "FundID", v.TranD
        v.Units AS "Units", COALESCE(v.NAV, v.Amount / v.Units) AS "PurcRate",
        LEAST(v.Units, GREATEST(0, COALESCE(o.Units, 0)
              - SUM(v.Units) OVER (PARTITION BY v.FundID ORDER BY v.TranDate, v.TranID) + v.Units)) AS "adjUnits",
-       NULL::date AS "SIPRegiDate", NULL::int AS "OldFundID"
+       sr.RegiDate AS "SIPRegiDate", NULL::int AS "OldFundID"
 FROM TransactionView v
-LEFT JOIN LATERAL (SELECT SUM(x.Units) AS Units FROM TransactionView x JOIN Transactions xt ON xt.TranID = x.TranID
-                   WHERE x.FoliID = v.FoliID AND x.FundID = v.FundID AND x.UnitSign = -1
-                     AND COALESCE(xt.TranLoadAmou, 0) = 0) o ON true
+LEFT JOIN SIPRegistration sr ON sr.SIPID = v.SystID AND v.TranTypeID = 3
+LEFT JOIN LATERAL (SELECT SUM(x.Units) AS Units FROM TransactionView x
+                   WHERE x.FoliID = v.FoliID AND x.FundID = v.FundID AND x.UnitSign = -1 AND x.IsReve = 0
+                     AND x.TranDate < COALESCE(@StartDate::date, 'infinity')) o ON true
 WHERE v.FoliID = @FolioID::int
   AND v.UnitSign = 1
   AND v.IsReve = 0
