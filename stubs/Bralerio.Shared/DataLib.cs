@@ -34,7 +34,7 @@ namespace Bralerio.Shared.DataAccess
         /// <summary>
         /// Runs one statement and fills its rows into a new table of that name, with a plain
         /// adapter fill (no keys or constraints). Each @Name the statement uses is bound to the
-        /// parameter of that name, or to null where the run has none; other parameters are not bound.
+        /// parameter of that name, or to null where the run has none; the others are not bound.
         /// </summary>
         public void FillDataSet(DataSet dataSet, string tableName, string commandText, ProcessParameters parameters)
         {

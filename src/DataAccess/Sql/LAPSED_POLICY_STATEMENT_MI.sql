@@ -5,8 +5,8 @@
 SELECT p.PoliKey AS "poliKey", p.PoliNumb AS "PoliNumb", p.InsuName AS "InsuName",
        p.ProdName AS "ProdName", p.GrouName AS "GrouName", p.MembName AS "MembName",
        p.SumAssu AS "SumAssu", p.InstPrem AS "InstPrem", u.DueDate AS "AmtToBePaidBefore1",
-       p.PremEndDate AS "PremEndDate", 'MI' AS "Application", p.PaymMode AS "Payment", p.CommDate AS "CommDate",
-       NULL::int AS "UnpaidPrems", NULL::numeric AS "TotalPremium"
+       p.PremEndDate AS "PremEndDate", 'MI' AS "Application", p.PaymMode AS "Payment",
+       p.CommDate AS "CommDate", NULL::int AS "UnpaidPrems", NULL::numeric AS "TotalPremium"
 FROM PolicyView p
 JOIN LATERAL (SELECT MIN(s.DueDate) AS DueDate FROM PremiumSchedule s
               WHERE s.PoliKey = p.PoliKey
