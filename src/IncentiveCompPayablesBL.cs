@@ -375,15 +375,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     {
                         // A slab with no upper bound does not stop the scan. When business exceeds
                         // its lower bound the shortfall is 0, meaning there is no next slab.
-                        // Otherwise the result is InceFrom + 1, which does not depend on the
-                        // business done.
+                        // Otherwise it is the distance past that bound.
                         if (businessDoneValue > Convert.ToInt32(rewardRow["InceFrom"]))
                         {
                             shortageToNextSlab = 0;
                         }
                         else
                         {
-                            shortageToNextSlab = Convert.ToInt32(rewardRow["InceFrom"]) + 1;
+                            shortageToNextSlab = Convert.ToInt32(rewardRow["InceFrom"]) - businessDoneValue + 1;
                         }
                     }
                 }
@@ -409,6 +408,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
             try
             {
+                // No slab above the business done leaves no next level (0).
+                nextLevelFromVal = 0;
                 for (int level = 0; level <= rewardTable.Rows.Count - 1; level++)
                 {
                     if (rewardTable.Rows[level]["InceTo"] != DBNull.Value)
@@ -418,8 +419,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             if (businessDoneValue <= Convert.ToInt32(rewardTable.Rows[level]["InceTo"]))
                             {
                                 currSlabLevel = level + 2; // +1 to get the count from 1 instead of 0.
-                                // +1 to check in next slab starting from
-                                nextLevelFromVal = Convert.ToInt32(rewardTable.Rows[level + 1]["InceFrom"]) + 1;
+                                // +1 to check in next slab starting from; the last slab has none.
+                                if (level + 1 < rewardTable.Rows.Count)
+                                {
+                                    nextLevelFromVal = Convert.ToInt32(rewardTable.Rows[level + 1]["InceFrom"]) + 1;
+                                }
                                 break;
                             }
                         }

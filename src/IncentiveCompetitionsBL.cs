@@ -245,9 +245,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     {
                         if (businessDoneValue > Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]) && businessDoneValue <= Convert.ToInt32(applMobiDone.Rows[i]["InceTo"]))
                         {
-                            // Reads the following row, so a slab with an upper bound is expected
-                            // to be followed by another slab row.
-                            nextLevel = Convert.ToInt32(applMobiDone.Rows[i + 1]["InceFrom"]);
+                            // The following row's start; the last slab has none, which leaves 0.
+                            if (i + 1 < applMobiDone.Rows.Count)
+                            {
+                                nextLevel = Convert.ToInt32(applMobiDone.Rows[i + 1]["InceFrom"]);
+                            }
                             break;
                         }
                         else if (businessDoneValue <= Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]))

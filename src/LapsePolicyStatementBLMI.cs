@@ -88,11 +88,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             }
                             // Each later due date steps from the commencement date, so it keeps the
                             // policy's own due day after one cut short in a shorter month. A mode
-                            // step of 0 ("S") or an unknown mode never moves the date forward, so
-                            // the loop would not end for such a policy while the first due date is
-                            // before the end date.
+                            // step of 0 ("S") or an unknown mode has no later due date, so that
+                            // policy's one installment ends the count.
                             fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
                             value++;
+                            if (GetModeDiviFact(Convert.ToString(row["Payment"])) == 0)
+                            {
+                                break;
+                            }
 
                         }
                         row["UnpaidPrems"] = value;

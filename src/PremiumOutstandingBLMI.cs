@@ -92,10 +92,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             }
                             // Each later due date steps from the commencement date, so it keeps the
                             // policy's own due day after one cut short in a shorter month. A 0 step
-                            // ("S" or an unknown mode) leaves the date unchanged, so the loop does
-                            // not end while that date stays in range.
+                            // ("S" or an unknown mode) has no later due date, so that policy's one
+                            // installment ends the count.
                             fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
                             value++;
+                            if (GetModeDiviFact(Convert.ToString(row["Payment"])) == 0)
+                            {
+                                break;
+                            }
                         }
                         row["UnpaidPrems"] = value;
                         row["TotalPremium"] = modePrem;

@@ -195,9 +195,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             }
 
                             loadAmt = 0;
-                            // This reloads the raw units, overwriting the null-safe value read
-                            // above, so a null RedemUnits here throws and fails the whole report.
-                            redemUnits = System.Convert.ToDecimal(dr["RedemUnits"]);
+                            // This reloads the units read above, a null RedemUnits again as 0.
+                            redemUnits = System.Convert.ToDecimal(DBLibrary.IsNull(dr["RedemUnits"], typeof(decimal)));
 
                             // Purchases are taken oldest first by TranDate and only while they
                             // still hold a balance, which is what makes the matching
@@ -295,7 +294,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                             }
                                             loadAmt = Convert.ToDecimal(dsLoadData.Tables[0].Rows[0]["Load"]);
 
-                                            decimal sellRateWithLoad =  Convert.ToDecimal(dsLoadData.Tables[0].Rows[0]["SaleRate"]);
+                                            decimal sellRateWithLoad = dsLoadData.Tables[0].Rows[0]["SaleRate"] != System.DBNull.Value ? Convert.ToDecimal(dsLoadData.Tables[0].Rows[0]["SaleRate"]) : Convert.ToDecimal(dr["SaleRate"]);
                                             // The load is a percentage deducted from the sale NAV
                                             // and rounded to four places: NAV 20 with a load of 1
                                             // gives 19.8000.
@@ -336,6 +335,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 }
                                 catch (System.Exception)
                                 {
+                                    throw;
                                 }
 
 

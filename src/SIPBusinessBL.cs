@@ -60,7 +60,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 dataMember.DataSource = dataSource;
                 dataMembers.Add(dataMember);
 
-                sourceTable = dataSource.Tables[0];
+                if (dataSource != null && dataSource.Tables.Count > 0)
+                {
+                    sourceTable = dataSource.Tables[0];
+                }
     
             }
             catch

@@ -98,8 +98,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
 
                                 // A total row is added only when a member has two or more detail
-                                // rows; a single plan gets a header but no total.
-                                if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1").Length > 1)
+                                // rows in this group; a single plan gets a header but no total.
+                                if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "' AND Sequence=1").Length > 1)
                                 {
                                     add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
                                     add1["GrouID"] = 0;
@@ -108,14 +108,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
                                     add1["SIPID"] = 0;
                                     add1["MemberName"] = "Total";
-                                    // The sum is filtered by MembID alone, so it runs after the
-                                    // header row is added; that row leaves SIPAmount unset, and
+                                    // The sum is filtered by MembID and GrouCode, so it runs after
+                                    // the header row is added; that row leaves SIPAmount unset, and
                                     // SUM skips null values.
-                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "MembID=" + dr["MembID"]);
-                                    // The count is taken from Sequence 1 rows only, so header and
-                                    // total rows added earlier are not counted. It goes into the
-                                    // StarDate column so the report shows it there.
-                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1").Length;
+                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "'");
+                                    // The count is taken from this group's Sequence 1 rows only, so
+                                    // header and total rows added earlier are not counted. It goes
+                                    // into the StarDate column so the report shows it there.
+                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "' AND Sequence=1").Length;
                                     add1["Sequence"] = 2;
                                     dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
                                 }
@@ -258,9 +258,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                // The DataSet is disposed even though it has been handed to the report member; if
-                // the fetch itself failed and left it null, this line throws instead.
-                dsSIPDueIntimation.Dispose();
+                // The DataSet is disposed even though it has been handed to the report member; a
+                // fetch that failed leaves none to dispose.
+                if (dsSIPDueIntimation != null)
+                {
+                    dsSIPDueIntimation.Dispose();
+                }
                 objIProcessReportData = null;
             }
             return cliDataMbrs;

@@ -840,9 +840,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     rows = nAvTable.Select("NAVDATE = '" + tDate + "'");
                     if (rows.Length != 0)
                     {
-                        // A database null comes through as DBNull, not null; this check does not
-                        // catch it.
-                        if (rows[0]["NAV"] != null)
+                        // A database null comes through as DBNull, so a day with a null NAV is
+                        // treated as a gap.
+                        if (rows[0]["NAV"] != DBNull.Value)
                         {
                             if (Convert.ToDouble(rows[0]["NAV"]) != 0)
                             {

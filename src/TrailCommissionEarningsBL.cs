@@ -66,35 +66,33 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 // null and this throws.
                 if (mainDataSet.Tables["RETrailCommissionEarningsTable"].Rows.Count != 0)
                 {
-                    // Any Type other than "OnlySummary" adds a summary report ahead of the main
-                    // report.
-                    if (type.Trim() != "OnlySummary")
-                    {
-                        dataMember = new DataMember();
-                        dataMember.DataSource = mainDataSet;
-                        // Order codes other than "A" and "S" leave ReportName unset but still add
-                        // the summary.
-                        if (orderBy == "A")
-                        {
-                            dataMember.ReportName = "TrailCommissionEarnings_Summary";
-                        }
-                        else if (orderBy == "S")
-                        {
-                            dataMember.ReportName = "TrailCommissionEarningsSalesChannel_Summary";
-                        }
-
-                        dataMember.ReportObjectType = ReportObjectType.DataSummaryReport;
-                        ReportsTobeGenerated.Add(dataMember);
-                    }
-
-                    dataMember = null;
-                    // The main report is always added when rows exist, including with
-                    // "OnlySummary".
+                    // Every Type gets the summary report; any Type other than "OnlySummary" adds
+                    // the main report after it.
                     dataMember = new DataMember();
                     dataMember.DataSource = mainDataSet;
-                    dataMember.ReportName = "MainReport";
-                    dataMember.ReportObjectType = ReportObjectType.DataReport;
+                    // Order codes other than "A" and "S" leave ReportName unset but still add
+                    // the summary.
+                    if (orderBy == "A")
+                    {
+                        dataMember.ReportName = "TrailCommissionEarnings_Summary";
+                    }
+                    else if (orderBy == "S")
+                    {
+                        dataMember.ReportName = "TrailCommissionEarningsSalesChannel_Summary";
+                    }
+
+                    dataMember.ReportObjectType = ReportObjectType.DataSummaryReport;
                     ReportsTobeGenerated.Add(dataMember);
+
+                    if (type.Trim() != "OnlySummary")
+                    {
+                        dataMember = null;
+                        dataMember = new DataMember();
+                        dataMember.DataSource = mainDataSet;
+                        dataMember.ReportName = "MainReport";
+                        dataMember.ReportObjectType = ReportObjectType.DataReport;
+                        ReportsTobeGenerated.Add(dataMember);
+                    }
                 }
             }
             catch

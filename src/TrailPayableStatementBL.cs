@@ -348,9 +348,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             unitsAgeDays = CalculateUnitsAgeDays(Convert.ToDateTime(rowTran["TranDate"]), Convert.ToDateTime(rowRedeem["TranDate"]), trailDays);
                             rowTrailCommTable["UnitsAgeDays"] = unitsAgeDays;
                             commRate = GetCommissionRate(Convert.ToInt32(folioRow["FundId"]), Convert.ToInt32(folioRow["SaleChanID"]), Convert.ToInt32(rowTran["TranTypeId"]), unitsAgeDays, Convert.ToDateTime(rowRedeem["TranDate"]));
-                            // Here a zero rate is always skipped, whatever the include-zero
-                            // setting is.
-                            if (commRate <= 0)
+                            // As for the lot, a zero rate is skipped unless zero rates are to be
+                            // included.
+                            if (commRate <= 0 && !this.isZeroBrokRateAllow)
                                 continue;
                             rowTrailCommTable["CommRate"] = commRate;
 
@@ -766,7 +766,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     rows = dtNAV.Select("NAVDATE = '" + navOnDate + "'");
                     if (rows.Length != 0)
                     {
-                        if (rows[0]["NAV"] != null)
+                        if (rows[0]["NAV"] != System.DBNull.Value)
                         {
                             if (Convert.ToDouble(rows[0]["NAV"]) != 0)
                             {

@@ -85,10 +85,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 // the second table is looked up only when more than one table came back.
                 if (ds.Tables["REUBEarningsTable"].Rows.Count != 0 || (ds.Tables.Count > 1 && ds.Tables["REUBEarningsSummaryTable"].Rows.Count > 0))
             {
-                    // "OnlySummary" leaves out the sections report, but MainReport is always
-                    // added.
-                    if (Type.Trim() != "OnlySummary")
-                    {
+                    // Every Type gets the sections report; "OnlySummary" leaves out MainReport.
                 dm = new DataMember();
                 dm.DataSource = ds;
                 // Only "A" (AMC) and "S" (sales channel) choose a summary layout; any other value
@@ -103,13 +100,15 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         }
                         dm.ReportObjectType = ReportObjectType.Sections;
                         dms.Add(dm);
-                    }
+                    if (Type.Trim() != "OnlySummary")
+                    {
                     dm = null;
                     dm = new DataMember();
                     dm.DataSource = ds;
                     dm.ReportName = "MainReport";
                 dm.ReportObjectType = ReportObjectType.ReportView;
                 dms.Add(dm);
+                    }
             }
             }
             catch

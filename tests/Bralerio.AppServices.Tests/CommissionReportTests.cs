@@ -64,14 +64,19 @@ INSERT INTO TrailRate VALUES (1, 1, 1, '2023-01-01', 0, 45, 0.5), (1, 1, 1, '202
             Assert.Equal(new[] { 0.212329, 1.248493, 0.552055 }, Db.Column(table, "CommAmount").Select(amount => Math.Round(Convert.ToDouble(amount), 6)));
         }
 
+        /// <summary>
+        /// The second redemption takes the 70 units left of the first lot, or those and 10 of the second.
+        /// </summary>
         [Theory]
-        [InlineData("TrailCommissionBL", ReportObjectType.DataReport, 0, "100 9 31; 70 10 41; 50 31 48")]
-        [InlineData("TrailCommissionBL", ReportObjectType.DataReport, 2, "50 31 48")]
-        [InlineData("TrailPayableStatementBL", ReportObjectType.ReportView, 0, "100 9 31; 70 10 41; 50 31 48")]
-        [InlineData("TrailPayableStatementBL", ReportObjectType.ReportView, 2, "50 31 48")]
-        public void TrailReportsEndALotAtAFullRedemptionAfterAPartOneAndFilterBySalesChannel(string report, ReportObjectType type, int saleChanID, string expected)
+        [InlineData("TrailCommissionBL", ReportObjectType.DataReport, 0, 70, "100 9 31; 70 10 41; 50 31 48")]
+        [InlineData("TrailCommissionBL", ReportObjectType.DataReport, 2, 70, "50 31 48")]
+        [InlineData("TrailCommissionBL", ReportObjectType.DataReport, 0, 80, "100 9 31; 70 10 41; 50 19 36; 40 12 48")]
+        [InlineData("TrailPayableStatementBL", ReportObjectType.ReportView, 0, 70, "100 9 31; 70 10 41; 50 31 48")]
+        [InlineData("TrailPayableStatementBL", ReportObjectType.ReportView, 2, 70, "50 31 48")]
+        [InlineData("TrailPayableStatementBL", ReportObjectType.ReportView, 0, 80, "100 9 31; 70 10 41; 50 19 36; 40 12 48")]
+        public void TrailReportsEndALotAtAFullRedemptionAfterAPartOneAndFilterBySalesChannel(string report, ReportObjectType type, int saleChanID, int redeemed, string expected)
         {
-            Db.Reset(Lots);
+            Db.Reset(Lots + $"UPDATE Transactions SET Units = {redeemed} WHERE TranID = 4;");
             DataTable saleChans = new DataTable { Columns = { { "LookUpID", typeof(int) } } };
             if (saleChanID != 0)
             {
@@ -90,7 +95,7 @@ INSERT INTO TrailRate VALUES (1, 1, 1, '2023-01-01', 0, 45, 0.5), (1, 1, 1, '202
         }
 
         [Theory]
-        [InlineData("UBEarningsBL", false, "OnlySummary", "A", "MainReport ReportView", "REUBEarningsTable", "Brokerage", "20.00; 10.10; 0.00")]
+        [InlineData("UBEarningsBL", false, "OnlySummary", "A", "UBEarnings_Summary Sections", "REUBEarningsTable", "Brokerage", "20.00; 10.10; 0.00")]
         [InlineData("UBEarningsBL", false, "Detail", "A", "UBEarnings_Summary Sections; MainReport ReportView", "REUBEarningsSummaryTable", "Amount Brokerage", "1000 20.00; 1110 10.10")]
         [InlineData("UBOutstandingBL", false, "", "", "MainReport DataTable", "REUBOutstandingTable", "Received Outstanding Status", "0 20.00 N; 4.10 6.00 S")]
         [InlineData("UpfrontBrokerageReceivableBL", false, "", "", "MainReport DataTable", "REUpfrontBrokerageReceivableTable", "CalcOn Brokerage", "2 20.00; 1 10.10;  0.00")]
@@ -99,7 +104,7 @@ INSERT INTO TrailRate VALUES (1, 1, 1, '2023-01-01', 0, 45, 0.5), (1, 1, 1, '202
         [InlineData("UpfrontPayableStatementBL", true, "", "A", "MainReport DataTable", "UBPayableStmt", "TranID Brokerage", "11 5.05; 13 0.00; 12 10.00")]
         [InlineData("ServiceCommInvoiceBL", false, "", "", "MainReport DataSource", "ServiceCommInvo", "CommAmount ServiceTax InvoiceAmount", "2.00 0.36 2.36; 7.60 1.37 8.97")]
         [InlineData("ServiceCommStatementBL", false, "", "", "MainReport DataSource", "ServiceCommStmt", "CommType Amount", "Trail 2.00; Upfront 4.10; Trail 3.50")]
-        [InlineData("TrailCommissionEarningsBL", false, "OnlySummary", "S", "MainReport DataReport", "RETrailCommissionEarningsTable", "ChanName Amount", "Nair 2.00; Mehta 3.50")]
+        [InlineData("TrailCommissionEarningsBL", false, "OnlySummary", "S", "TrailCommissionEarningsSalesChannel_Summary DataSummaryReport", "RETrailCommissionEarningsTable", "ChanName Amount", "Nair 2.00; Mehta 3.50")]
         [InlineData("TrailCommissionEarningsBL", false, "Detail", "S", "TrailCommissionEarningsSalesChannel_Summary DataSummaryReport; MainReport DataReport", "RETrailCommissionEarningsTable", "Amount", "2.00; 3.50")]
         public void UpfrontAndReceiptReportsGiveTheBrokerageOfThePeriod(string report, bool withZero, string type, string orderBy, string members, string tableName, string columns, string expected)
         {

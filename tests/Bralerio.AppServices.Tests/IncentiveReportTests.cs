@@ -83,6 +83,13 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
             table = Db.Single(new IncentiveCompetitionsBL(Db.DataLib).ProcessData(Quarter("offerer", 2))).DataSource.Tables["REInceCompTable"];
 
             Assert.Equal(new object[] { 3, 1, 5m }, new[] { table.Rows[0]["InceID"], table.Rows[0]["BusinessDone"], table.Rows[0]["RewaQual"] });
+
+            // The 5 applications fall in the last slab, which has an upper bound: no next level.
+            Db.Exec(@"INSERT INTO IncentiveCompetition VALUES (4, 1, 'Sunrise capped', 1, 1, '2024-01-01', '2024-03-31', 1, 1, 1, 2, NULL, NULL);
+                INSERT INTO IncentiveCompetitionSlab VALUES (4, 0, 4, 10, NULL), (4, 4, 8, 20, NULL);");
+            table = Db.Single(new IncentiveCompetitionsBL(Db.DataLib).ProcessData(Quarter("offerer", 1))).DataSource.Tables["REInceCompTable"];
+
+            Assert.Equal(new object[] { 4, 0 }, new[] { table.Rows[2]["InceID"], table.Rows[2]["NextLevel"] });
         }
 
         [Fact]
@@ -114,6 +121,17 @@ INSERT INTO IncentivePayableChannel VALUES (1, 1), (1, 2), (2, 1), (2, 2);";
             member = Db.Single(new IncentiveCompPayablesBL(Db.DataLib).ProcessData(Quarter("IncludeInactiveSalesChannel", false)));
 
             Assert.Equal(new object[] { 1, 1, 2 }, Db.Column(member.DataSource.Tables["REInceCompPayaTable"], "SaleChanID"));
+
+            // Scheme 3's slabs all have an upper bound: channel 1 is above them, channel 2 in the
+            // last. Scheme 4's one open slab starts above channel 2's 500.
+            Db.Exec(@"INSERT INTO IncentivePayable VALUES (3, 1, 'Gifts to 5000', '2024-01-01', '2024-03-31', 2, 2, NULL, 1, NULL, NULL),
+                (4, 1, 'Cash from 5000', '2024-01-01', '2024-03-31', 2, 1, 1, 1, NULL, NULL);
+                INSERT INTO IncentivePayableSlab VALUES (3, 0, 400, NULL, 'Pen'), (3, 400, 5000, NULL, 'Watch'), (4, 5000, NULL, 10, NULL);
+                INSERT INTO IncentivePayableChannel VALUES (3, 1), (3, 2), (4, 1), (4, 2);");
+            table = Db.Single(new IncentiveCompPayablesBL(Db.DataLib).ProcessData(Quarter("IncludeInactiveSalesChannel", true))).DataSource.Tables[0];
+
+            Assert.Equal(new object[] { 0, 0, 0, 0 }, Db.Column(table, "NextLevel").Skip(4));
+            Assert.Equal(new object[] { 0, 4501, 0, 4501 }, Db.Column(table, "ShorNextSlab").Skip(4));
         }
 
         [Fact]

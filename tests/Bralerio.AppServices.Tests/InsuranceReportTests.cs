@@ -71,12 +71,13 @@ INSERT INTO CommissionRate (RateID, SaleChanGrouID, WEFDate, AgeFrom, AgeTo, Pol
 
         /// <summary>
         /// POL-4 owes 2023-10-15 on: to its premium end (2025-01-15) 3000 + 4 x 3100; inside a window to
-        /// June 2024 3000 + 3100 + 3100. POL-7 owes 2023-04-30, 07-31 and 10-31: its due day, the 31st,
-        /// comes back after the 30th.
+        /// June 2024 3000 + 3100 + 3100, or from 2024 3100 + 3100. POL-7 owes 2023-04-30, 07-31 and
+        /// 10-31: its due day, the 31st, comes back after the 30th.
         /// </summary>
         [Theory]
         [InlineData("LapsePolicyStatementBLMI", "RELapsePolicyData", 1, "2023-10-01", "2023-12-31", 5, 15400)]
         [InlineData("PremiumOutstandingBLMI", "REPremOutstandingData", 1, "2023-10-01", "2024-06-30", 3, 9200)]
+        [InlineData("PremiumOutstandingBLMI", "REPremOutstandingData", 1, "2024-01-01", "2024-06-30", 2, 6200)]
         [InlineData("LapsePolicyStatementBLMI", "RELapsePolicyData", 2, "2023-04-01", "2023-04-30", 3, 3000)]
         [InlineData("PremiumOutstandingBLMI", "REPremOutstandingData", 2, "2023-01-01", "2023-12-31", 3, 3000)]
         public void UnpaidInstalmentsAreCountedAndSummed(string className, string tableName, int distID, string startDate,

@@ -24,7 +24,7 @@ INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, N
         /// The redemption takes the first lot's 70 units left and 80 of the second: 90% of 150, 135
         /// units, bear the load, worth 135 x 20. With 20 more redeemed with a load in 2023 and 10
         /// without one in the period before it, it takes the first lot's 40 left and 80: 108 units.
-        /// A later outflow changes nothing.
+        /// A later outflow changes nothing, nor does a missing NAV.
         /// </summary>
         [Fact]
         public void SEBIComplianceBLTotalsTheLoadedUnitsOfEachRedemption()
@@ -44,6 +44,13 @@ INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, N
             Db.Exec(@"INSERT INTO Transactions (TranID, FoliID, FundID, TranTypeID, TranDate, Units, NAV, Amount, TranLoadAmou) VALUES
                 (5, 1, 1, 2, '2023-12-01', 20, 15, 300, 3), (6, 1, 1, 2, '2024-01-10', 10, 16, 160, NULL),
                 (7, 1, 1, 2, '2025-06-01', 10, 30, 300, NULL);");
+            row = Db.Single(new SEBIComplianceBL(Db.DataLib).ProcessData(
+                Db.Params("DistID", 1, "StartDate", "2024-01-01", "EndDate", "2024-03-31"))).DataSource.Tables[0].Rows[0];
+
+            Assert.Equal(new object[] { 108m, 2160m }, new[] { row["Units"], row["Amount"] });
+
+            // With no NAV on record the load is taken off the redemption's own NAV.
+            Db.Exec("DELETE FROM DailyNAV;");
             row = Db.Single(new SEBIComplianceBL(Db.DataLib).ProcessData(
                 Db.Params("DistID", 1, "StartDate", "2024-01-01", "EndDate", "2024-03-31"))).DataSource.Tables[0].Rows[0];
 
