@@ -318,8 +318,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             int polyYear = 0;
             try
             {
-                commDate = Convert.ToDateTime(commDate);
-
                 // Equal dates give policy year 1 straight away.
                 if (fupDate.Equals(commDate))
                     return 1;

@@ -56,10 +56,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataRow drPurExem = null;
             DataRow[] foundRows = null;
             int i = 0;
-            decimal unitsToClear = System.Convert.ToDecimal(0.0);
-            decimal weightedUnit = System.Convert.ToDecimal(0.0);
-            decimal Exemperc = System.Convert.ToDecimal(0.0);
-            decimal ExemUnits = System.Convert.ToDecimal(0.0);
+            decimal unitsToClear = 0;
+            decimal weightedUnit = 0;
+            decimal Exemperc = 0;
+            decimal ExemUnits = 0;
             int prevMemberID = 0;
             int prevFolioID = 0;
             decimal saleRate = 0;
@@ -88,7 +88,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                 // A parameter collection of exactly two items is treated as a plain fetch, and the
                 // data set goes back without any matching or totalling.
-                if (((System.Collections.CollectionBase)parameters).Count == 2)
+                if (parameters.Count == 2)
                 {
                     dataMembers = new DataMembers();
                     dataMember = new DataMember();
@@ -125,7 +125,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             i++;
 
                             if (dr["SaleRate"] == System.DBNull.Value)
-                                saleRate = Convert.ToDecimal(0.0);
+                                saleRate = 0;
                             else
                                 saleRate = Convert.ToDecimal(dr["SaleRate"]);
 
@@ -205,8 +205,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             foreach (DataRow dRow in foundRows)
                             {
                                 boolAllExem = false;
-                                weightedUnit = System.Convert.ToDecimal(0.0);
-                                unitsToClear = System.Convert.ToDecimal(0.0);
+                                weightedUnit = 0;
+                                unitsToClear = 0;
 
                                 // If this purchase covers what is left, the redemption is settled
                                 // here and the loop stops after writing rows. Otherwise the
@@ -289,8 +289,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                             else
                                             {
                                                 exemExist = false;
-                                                Exemperc = System.Convert.ToDecimal(0.0);
-                                                ExemUnits = System.Convert.ToDecimal(0.0);
+                                                Exemperc = 0;
+                                                ExemUnits = 0;
                                             }
                                             loadAmt = Convert.ToDecimal(dsLoadData.Tables[0].Rows[0]["Load"]);
 

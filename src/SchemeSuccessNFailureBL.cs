@@ -271,7 +271,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             try
             {
                 dalFactory = new MFREOfficeDALFactory(dataLibrary);
-                return (IProcessReportDataEx)dalFactory.GetMFREOfficeDALEx(Bralerio.Shared.VMGold.MF.REOffice.schemesuccessnfailure);
+                return dalFactory.GetMFREOfficeDALEx(Bralerio.Shared.VMGold.MF.REOffice.schemesuccessnfailure);
             }
             catch
             {

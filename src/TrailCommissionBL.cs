@@ -379,7 +379,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                     // Zero amounts are kept here but dropped for the redemption slices below,
                     // where the check is strictly > 0.
-                    if (Convert.ToDouble(commissionRow["CommAmount"].ToString()) >= 0)
+                    if (Convert.ToDouble(commissionRow["CommAmount"]) >= 0)
                     {
                         trailCommissionTable.Rows.Add(commissionRow);
                     }
@@ -442,7 +442,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         commissionRow["CommAmount"] = cnav * Convert.ToDouble(redemptionRow["BalanceUnits"]) * (commRate / 100) / 365;
 
 
-                        if (Convert.ToDouble(commissionRow["CommAmount"].ToString()) > 0)
+                        if (Convert.ToDouble(commissionRow["CommAmount"]) > 0)
                         {
                             trailCommissionTable.Rows.Add(commissionRow);
                         }

@@ -707,7 +707,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     if (rows.Length != 0)
                         nAVFromDate = Convert.ToDouble(rows[0]["CNAV"]);
 
-                    nextNAVDate = nextNAVDate.AddDays((double)trailDys);
+                    nextNAVDate = nextNAVDate.AddDays(trailDys);
                     navOnDate = Bralerio.Shared.DateLibrary.ConvertDateToInternational(nextNAVDate);
                     rows = this.cNAVTable.Select("NAVDate = '" + navOnDate + "'");
                     if (rows.Length != 0)
