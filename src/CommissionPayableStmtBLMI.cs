@@ -43,11 +43,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataMember dataMember = null;
             DataSet ds = null;
 
-            DataTable transDataTable = null;
-            
-            decimal commAmt = 0;
-            decimal topModePrem = 0;
-
             try
             {
                 CreateDALInstance();
@@ -71,11 +66,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         private void CalculateCommission(DataSet commPayaSet)
         {
             string insuId = "", prodId = "", date = "", saleChanGrouId = "";
-            bool isInsuProd = false;
             string ageFr = "";
             string ageTo = "";
-            string polyYrFr = "";
-            string polyYrTo = "";
             string polyTermFr = "";
             string polyTermTo = "";
             string pptTermFr = "";
@@ -84,13 +76,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             string sumAssTo = "";
             string annPreFr = "";
             string annPreTo = "";
-            string transType = "";
-            string transDate = "";
-            int insuPollicyYr = 0;
-            int policyAge = 0;
-            int commDateInDays = 0;
             bool isAgeParamPresent = false;
-            int rowCntr = 0;
 
             StringBuilder rowFilter = null;
             DataView newTransView = null;
@@ -323,7 +309,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     return 1;
 
                 int dif;
-                TimeSpan diff = fupDate.Subtract(commDate);
                 dif = (fupDate.Year - commDate.Year) * 12 + fupDate.Month - commDate.Month;
                 if (commDate.Day > fupDate.Day)
                 {

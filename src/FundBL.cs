@@ -12,7 +12,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
     {
         #region "Declarations"
 
-        IProcessReportData iprocessReportData = null;
         private DataLib dataLibrary = null;
         #endregion
 

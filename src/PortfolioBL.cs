@@ -11,7 +11,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
     /// </summary>
     public class PortfolioBL
     {
-        IProcessReportData iprocessReportData = null;
         private DataLib dataLibrary = null;
 
         public PortfolioBL(DataLib dataLib)
@@ -30,7 +29,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataMember dataMember = new DataMember();
             DataSet dataSet = null;
 
-            // This local hides the field of the same name, so the field is never set.
             IProcessReportData iprocessReportData = null;
 
             try

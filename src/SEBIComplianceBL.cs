@@ -55,9 +55,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataRow drTemp = null;
             DataRow drPurExem = null;
             DataRow[] foundRows = null;
-            int i = 0;
             decimal unitsToClear = 0;
-            decimal weightedUnit = 0;
             decimal Exemperc = 0;
             decimal ExemUnits = 0;
             int prevMemberID = 0;
@@ -122,8 +120,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                         try
                         {
-                            i++;
-
                             if (dr["SaleRate"] == System.DBNull.Value)
                                 saleRate = 0;
                             else
@@ -205,7 +201,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             foreach (DataRow dRow in foundRows)
                             {
                                 boolAllExem = false;
-                                weightedUnit = 0;
                                 unitsToClear = 0;
 
                                 // If this purchase covers what is left, the redemption is settled

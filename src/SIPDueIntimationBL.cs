@@ -393,21 +393,18 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                         if (selRows.Length > 0)
                         {
-                            int divcount = 0;
                             foreach (DataRow drTemp in selRows)
                             {
                                 divdamt = Convert.ToDecimal(drTemp["Amount"]);
                                 mulbalunt = Convert.ToDecimal(dr["BalanceUnits"]);
                                 blncunts = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
 
-                                outdvdn = 0;
                                 // Each dividend is shared out by holding: dividend divided by
                                 // units held before it, times this lot's units. For example, 1000
                                 // over 500 units times 30 units gives 60. A zero unit balance
                                 // throws a divide-by-zero error.
                                 outdvdn = Decimal.Divide(divdamt, blncunts) * mulbalunt;
                                 dvdncompl = dvdncompl + outdvdn;
-                                divcount = divcount + 1;
                             }
 
                             // Math.Round on a decimal rounds to the nearest even whole number at
@@ -425,17 +422,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         fltRows = dtDividend.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"] + " AND TranTypeID=11 AND TranDate>'" + dr["TranDate"] + "'");
                         if (fltRows.Length > 0)
                         {
-                            int divcount = 0;
                             foreach (DataRow drTemp in fltRows)
                             {
                                 divdamt = Convert.ToDecimal(drTemp["Amount"]);
                                 mulbalunt = Convert.ToDecimal(dr["BalanceUnits"]);
                                 blncunts = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
 
-                                outdvdn = 0;
                                 outdvdn = Decimal.Divide(divdamt, blncunts) * mulbalunt;
                                 totdividnd = totdividnd + outdvdn;
-                                divcount = divcount + 1;
 
                             }
 

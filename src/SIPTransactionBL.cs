@@ -45,7 +45,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataRow drSIP;
             DataRow[] drReverseal;
 
-            int iPrevMembID = 0;
             int iCnt = 0;
             int iMembID = 0;
             double o_iRevSIPUnits = 0;

@@ -50,8 +50,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             IProcessReportData idal = null;
             string type = null;
             string orderBy = null;
-            double acCommission = 0;
-            string[] memberTypes = null;
 
             try
             {

@@ -70,8 +70,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             IProcessReportData iprocessReportData = null;
             string Type = null;
             string orderBy = null;
-            double totalAmount = 0;
-            string[] columnNames = null;
             try
             {
                 iprocessReportData = CreateDALInstance();

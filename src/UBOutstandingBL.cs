@@ -31,7 +31,6 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataMember dataMember = new DataMember();
 
             DataSet UBOutstanding = null;
-            DataSet ubDataSet = null;
             DataTable remarksTable = null;
 
             IProcessReportData processReportData = null;
@@ -41,15 +40,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                processReportData = CreateDALInstance();
                UBOutstanding = processReportData.ProcessReportData(parameters);
               
-                ubDataSet = UBOutstanding;
-                remarksTable = ubDataSet.Tables["UBOutstandingDataSet"];
+                remarksTable = UBOutstanding.Tables["UBOutstandingDataSet"];
 
                 // A missing "UBOutstandingDataSet" table throws here; an empty one yields an empty
                 // DataMembers, so the caller gets nothing to print.
                 if (UBOutstanding.Tables["UBOutstandingDataSet"].Rows.Count != 0)
                 {
                     // The report binds to "REUBOutstandingTable", so the table is renamed in
-                    // place; remarksTable and ubDataSet refer to the same data set, not a copy.
+                    // place; remarksTable is that table of the data set, not a copy.
                     remarksTable.TableName = "REUBOutstandingTable";
 
                     dataMember.DataSource = UBOutstanding;
