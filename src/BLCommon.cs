@@ -128,7 +128,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// Picks the description of the first slab whose range holds businessDoneValue; a slab with
         /// no upper limit covers anything above InceFrom.
         /// </summary>
-        private string GetKindTypeRewardEarned(int businessDoneValue, DataRow inceRow, DataTable applMobiDone,
+        private string GetKindTypeRewardEarned(int businessDoneValue, DataRow inceRow, DataTable rewardTable,
                                                ref int rewardLevel)
         {
             string rewardList = "";
@@ -138,21 +138,21 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 // rewardLevel ends as the 1-based position of the matched slab, or as the row
                 // count when no slab matches.
                 rewardLevel = 0;
-                foreach (DataRow appl_Mobi_doneRow in applMobiDone.Rows)
+                foreach (DataRow rewardRow in rewardTable.Rows)
                 {
                     rewardLevel = rewardLevel + 1;
-                    if (appl_Mobi_doneRow["RewaDesc"] != System.DBNull.Value)
+                    if (rewardRow["RewaDesc"] != System.DBNull.Value)
                     {
                         // A slab with a null description keeps the description from the slab
                         // before it.
-                        rewardList = Convert.ToString(appl_Mobi_doneRow["RewaDesc"]);
+                        rewardList = Convert.ToString(rewardRow["RewaDesc"]);
                     }
 
-                    if (appl_Mobi_doneRow["InceTo"] != System.DBNull.Value)
+                    if (rewardRow["InceTo"] != System.DBNull.Value)
                     {
                         // The lower bound is exclusive and the upper bound inclusive, for example
                         // slab 10 to 20 matches 11 through 20.
-                        if (businessDoneValue > Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]) && businessDoneValue <= Convert.ToInt32(appl_Mobi_doneRow["InceTo"]))
+                        if (businessDoneValue > Convert.ToInt32(rewardRow["InceFrom"]) && businessDoneValue <= Convert.ToInt32(rewardRow["InceTo"]))
                         {
                             rewardEarnedStr = rewardList;
                             break;
@@ -160,7 +160,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     }
                     else
                     {
-                        if (businessDoneValue > Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]))
+                        if (businessDoneValue > Convert.ToInt32(rewardRow["InceFrom"]))
                         {
                             rewardEarnedStr = rewardList;
                             break;
@@ -206,7 +206,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// 2 is a percent. CalcOn 1 pays on the matching slab alone; CalcOn 2 adds up each slab
         /// that has been passed fully and then the matching one.
         /// </summary>
-        private double GetCashRewardEarned(int businessDoneValue, DataRow inceRow, DataTable applMobiDone,
+        private double GetCashRewardEarned(int businessDoneValue, DataRow inceRow, DataTable rewardTable,
                                           ref int rewardLevel)
         {
 
@@ -218,7 +218,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
             try
             {
-                foreach (DataRow appl_Mobi_doneRow in applMobiDone.Rows)
+                foreach (DataRow rewardRow in rewardTable.Rows)
                 {
                     incentive = 0;
                     units = 0;
@@ -229,18 +229,18 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     {
                         if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1) //Amount
                         {
-                            incentive = Convert.ToDouble(appl_Mobi_doneRow["incentive"]);
+                            incentive = Convert.ToDouble(rewardRow["incentive"]);
                         }
                         if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2) // % 
                         {
                             // A percent is stored as a whole number, for example 2 becomes 0.02.
-                            incentive = Convert.ToDouble(appl_Mobi_doneRow["incentive"]) / 100;
+                            incentive = Convert.ToDouble(rewardRow["incentive"]) / 100;
                         }
                     }
 
-                    if (appl_Mobi_doneRow["InceTo"] != System.DBNull.Value)
+                    if (rewardRow["InceTo"] != System.DBNull.Value)
                     {
-                        if (businessDoneValue > Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]) && businessDoneValue <= Convert.ToInt32(appl_Mobi_doneRow["InceTo"]))
+                        if (businessDoneValue > Convert.ToInt32(rewardRow["InceFrom"]) && businessDoneValue <= Convert.ToInt32(rewardRow["InceTo"]))
                         {
                             if (Convert.ToInt32(inceRow["Basis"]) == 1)
                             {
@@ -267,12 +267,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     {
                                         // Counts only the transactions above the slab floor, for
                                         // example 25 done in slab 20 to 30 gives 5 units.
-                                        units = (businessDoneValue - Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]));
+                                        units = (businessDoneValue - Convert.ToInt32(rewardRow["InceFrom"]));
                                         rewardEarnedDecimal += (incentive * units);
                                     }
                                     else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                                     {
-                                        totalBusinessDone = GetTotalAmount(Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]), Convert.ToInt32(appl_Mobi_doneRow["InceTo"]));
+                                        totalBusinessDone = GetTotalAmount(Convert.ToInt32(rewardRow["InceFrom"]), Convert.ToInt32(rewardRow["InceTo"]));
                                         rewardEarnedDecimal += (totalBusinessDone * incentive);
                                     }
                                 }
@@ -304,7 +304,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                         // only the amount above their InceFrom.
                                         if (i != 0)
                                         {
-                                            units = (businessDoneValue - Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]));
+                                            units = (businessDoneValue - Convert.ToInt32(rewardRow["InceFrom"]));
                                         }
                                         else
                                         {
@@ -321,7 +321,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             // A slab that businessDoneValue has passed fully pays for its whole
                             // range, and only when CalcOn is 2.
-                            if (businessDoneValue > Convert.ToInt32(appl_Mobi_doneRow["InceTo"]))
+                            if (businessDoneValue > Convert.ToInt32(rewardRow["InceTo"]))
                             {
                                 if (Convert.ToInt32(inceRow["CalcOn"]) == 2)
                                 {
@@ -329,12 +329,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     {
                                         if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1)
                                         {
-                                            units = (Convert.ToInt32(appl_Mobi_doneRow["InceTo"]) - Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]));
+                                            units = (Convert.ToInt32(rewardRow["InceTo"]) - Convert.ToInt32(rewardRow["InceFrom"]));
                                             rewardEarnedDecimal += (incentive * units);
                                         }
                                         else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                                         {
-                                            totalBusinessDone = GetTotalAmount(Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]), Convert.ToInt32(appl_Mobi_doneRow["InceTo"]));
+                                            totalBusinessDone = GetTotalAmount(Convert.ToInt32(rewardRow["InceFrom"]), Convert.ToInt32(rewardRow["InceTo"]));
                                             rewardEarnedDecimal += (totalBusinessDone * incentive);
                                         }
 
@@ -349,14 +349,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                         {
                                             if (i != 0)
                                             {
-                                                units = (Convert.ToInt32(appl_Mobi_doneRow["InceTo"]) - Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]));
+                                                units = (Convert.ToInt32(rewardRow["InceTo"]) - Convert.ToInt32(rewardRow["InceFrom"]));
                                             }
                                             else
                                             {
                                                 // For the first slab passed fully, the upper limit
                                                 // is the base, for example InceTo 100000 at 1
                                                 // percent pays 1000.
-                                                units = Convert.ToInt32(appl_Mobi_doneRow["InceTo"]);
+                                                units = Convert.ToInt32(rewardRow["InceTo"]);
                                             }
                                             rewardEarnedDecimal += (incentive * units);
                                         }
@@ -367,7 +367,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     }
                     else
                     {
-                        if (businessDoneValue > Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]))
+                        if (businessDoneValue > Convert.ToInt32(rewardRow["InceFrom"]))
                         {
                             if (Convert.ToInt32(inceRow["Basis"]) == 1)
                             {
@@ -387,14 +387,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 {
                                     if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1)
                                     {
-                                        units = (businessDoneValue - Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]));
+                                        units = (businessDoneValue - Convert.ToInt32(rewardRow["InceFrom"]));
                                         rewardEarnedDecimal += (incentive * units);
                                     }
                                     else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                                     {
                                         // For an open-ended slab the transaction range runs up to
                                         // the business done count.
-                                        totalBusinessDone = GetTotalAmount(Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]), businessDoneValue);
+                                        totalBusinessDone = GetTotalAmount(Convert.ToInt32(rewardRow["InceFrom"]), businessDoneValue);
                                         rewardEarnedDecimal += (totalBusinessDone * incentive);
                                     }
                                 }
@@ -422,7 +422,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     {
                                         if (i != 0)
                                         {
-                                            units = (businessDoneValue - Convert.ToInt32(appl_Mobi_doneRow["InceFrom"]));
+                                            units = (businessDoneValue - Convert.ToInt32(rewardRow["InceFrom"]));
                                         }
                                         else
                                         {
@@ -494,11 +494,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
         }
 
-        internal string GetKindTypeRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable applMobiDone, ref int rewardLevel)
+        internal string GetKindTypeRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable rewardTable, ref int rewardLevel)
         {
             try
             {
-                return GetKindTypeRewardEarned(businessDoneValue, inceRow, applMobiDone, ref rewardLevel);
+                return GetKindTypeRewardEarned(businessDoneValue, inceRow, rewardTable, ref rewardLevel);
             }
             catch
             {
@@ -509,12 +509,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// <summary>
         /// Starts the level at zero and does not hand it back to the caller.
         /// </summary>
-        internal string GetKindTypeRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable applMobiDone)
+        internal string GetKindTypeRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable rewardTable)
         {
             int rewardLevel = 0;
             try
             {
-                return GetKindTypeRewardEarned(businessDoneValue, inceRow, applMobiDone, ref rewardLevel);
+                return GetKindTypeRewardEarned(businessDoneValue, inceRow, rewardTable, ref rewardLevel);
             }
             catch
             {
@@ -567,17 +567,17 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         {
 
 
-            ProcessParameters businessDoneProc = null;
+            ProcessParameters rewardDetailProc = null;
 
             try
             {
                 DataSet rewardDetailDataSet = null;
 
-                businessDoneProc = new ProcessParameters();
-                businessDoneProc.Add(new ProcessParameter("IncePayaID", incePayaID));
+                rewardDetailProc = new ProcessParameters();
+                rewardDetailProc.Add(new ProcessParameter("IncePayaID", incePayaID));
 
 
-                rewardDetailDataSet = iprocessReportDataEx.ProcessReportDataEx(businessDoneProc, "GetRewardDetails");
+                rewardDetailDataSet = iprocessReportDataEx.ProcessReportDataEx(rewardDetailProc, "GetRewardDetails");
 
                 return rewardDetailDataSet;
 
@@ -588,11 +588,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
         }
 
-        internal double GetCashRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable applMobiDone, ref int rewardLevel)
+        internal double GetCashRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable rewardTable, ref int rewardLevel)
         {
             try
             {
-                return GetCashRewardEarned(businessDoneValue, inceRow, applMobiDone, ref rewardLevel);
+                return GetCashRewardEarned(businessDoneValue, inceRow, rewardTable, ref rewardLevel);
             }
             catch
             {
@@ -604,13 +604,13 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// Starts the level at zero, so the running count inside GetCashRewardEarned begins from
         /// the first slab.
         /// </summary>
-        internal double GetCashRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable applMobiDone)
+        internal double GetCashRewardEarnedForPayable(int businessDoneValue, DataRow inceRow, DataTable rewardTable)
         {
             int rewardLevel = 0;
 
             try
             {
-                return GetCashRewardEarned(businessDoneValue, inceRow, applMobiDone, ref rewardLevel);
+                return GetCashRewardEarned(businessDoneValue, inceRow, rewardTable, ref rewardLevel);
             }
             catch
             {

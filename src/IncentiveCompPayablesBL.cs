@@ -38,7 +38,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataTable rewInceCompPayaTable = null;
             DataTable payaSalesChannelTable = null;
             DataRow drNewRow = null;
-            DataTable rewCommoPayabIndiTableFinal = null;
+            DataTable channelPayaTable = null;
             TimeSpan datediff;
             string starDate = "";
             string endDate = "";
@@ -47,14 +47,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             int miniApplSize = 0;
             int miniMobiAmou = 0;
             int shortageToNextSlab = 0;
-            int slabUpperLimit = 0;
+            int daysToGo = 0;
             string extn = "";
             string mobiNumber = "";
-            int currentSlabLevel = 0;
+            int saleChanID = 0;
             int nextSlabLevel = 0;
             int nextLevelFromVal  = 0;
             double rewardQualified = 0;
-            int applMobiDone = 0;
+            int businessDone = 0;
             bool includeInactiveSaleChannel = false;
             bool salesChannelEligible = false;
             BLCommon bLCommon = null;
@@ -73,10 +73,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 // row-count check near the end looks up by name. A cloned table belongs to no
                 // DataSet, so it can later be added to a new one. The original table is already
                 // held by inceCompPayaDS and could not be added that way.
-                rewCommoPayabIndiTableFinal = rewInceCompPayaTable.Clone();
+                channelPayaTable = rewInceCompPayaTable.Clone();
                 // The channel and phone columns must exist before any row is imported, because
                 // they are written into each imported row.
-                this.AddSaleChannelColumns(rewCommoPayabIndiTableFinal);
+                this.AddSaleChannelColumns(channelPayaTable);
                 bLCommon = new BLCommon();
 
                 foreach (DataRow dr in rewInceCompPayaTable.Rows)
@@ -106,8 +106,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     // Schemes with no reward slabs produce no rows at all, for any channel.
                     if (rewardsDS.Tables[0].Rows.Count != 0)
                     {
-                        applMobiDone = 0;
-                        slabUpperLimit = 0;
+                        businessDone = 0;
+                        daysToGo = 0;
                         rewardQualified = 0;
                         // Days to go counts the part-day left as a whole day. For example, an end
                         // date 3 days and 5 hours ahead gives Days = 3, plus 1 = 4. A scheme that
@@ -115,26 +115,24 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         if (Convert.ToDateTime(dr["EndDate"]) > DateTime.Now)
                         {
                             datediff = Convert.ToDateTime(dr["EndDate"]) - DateTime.Now;
-                            slabUpperLimit = datediff.Days + 1;
+                            daysToGo = datediff.Days + 1;
                         }
                         else
                         {
-                            slabUpperLimit = 0;
+                            daysToGo = 0;
                         }
 
                         // This is written to the source row before it is imported, so every
                         // channel row copied from it carries the same value.
-                        dr["DaysToGo"] = slabUpperLimit;
+                        dr["DaysToGo"] = daysToGo;
 
                         foreach (DataRow drSaleChannel in payaSalesChannelTable.Rows)
                         {
-                            // This variable holds the sales channel ID here. It is passed as the
-                            // channel to the eligibility and business-done lookups.
-                            currentSlabLevel = Convert.ToInt32(drSaleChannel["SaleChanID"]);
+                            saleChanID = Convert.ToInt32(drSaleChannel["SaleChanID"]);
 
                             salesChannelEligible = bLCommon.CheckSalesChannelEligibility(
                                 Convert.ToInt32(dr["IncePayaID"]),
-                                currentSlabLevel,
+                                saleChanID,
                                 this.iprocessReportDataEx);
 
                             if (!salesChannelEligible)
@@ -144,36 +142,36 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                             // ImportRow appends at the end of the table, so the last row is the
                             // copy just made for this scheme and channel.
-                            rewCommoPayabIndiTableFinal.ImportRow(dr);
-                            drNewRow = rewCommoPayabIndiTableFinal.Rows[rewCommoPayabIndiTableFinal.Rows.Count - 1];
+                            channelPayaTable.ImportRow(dr);
+                            drNewRow = channelPayaTable.Rows[channelPayaTable.Rows.Count - 1];
 
-                            applMobiDone = bLCommon.GetBusinessDoneForPayable(Convert.ToInt32(drNewRow["IncePayaID"]),
+                            businessDone = bLCommon.GetBusinessDoneForPayable(Convert.ToInt32(drNewRow["IncePayaID"]),
                                 Convert.ToInt32(drNewRow["Basis"]),
                                 starDate, endDate,
                                 miniApplSize, miniMobiAmou,
-                                currentSlabLevel,
+                                saleChanID,
                                 this.iprocessReportDataEx);
 
                             // The row is imported first and then removed when it is not wanted.
                             // AcceptChanges commits the removal so the row does not stay in the
                             // table as a pending change.
-                            if (!includeInactiveSaleChannel && applMobiDone <= 0)
+                            if (!includeInactiveSaleChannel && businessDone <= 0)
                             {
-                                rewCommoPayabIndiTableFinal.Rows.Remove(drNewRow);
-                                rewCommoPayabIndiTableFinal.AcceptChanges();
+                                channelPayaTable.Rows.Remove(drNewRow);
+                                channelPayaTable.AcceptChanges();
                                 continue;
                             }
 
-                            drNewRow["BusinessDone"] = applMobiDone;
-                            if (applMobiDone != 0)
+                            drNewRow["BusinessDone"] = businessDone;
+                            if (businessDone != 0)
                             {
                                 if (Convert.ToInt32(dr["RewaInceType"]) == 2) // Kind
                                 {
-                                    drNewRow["RewaQualKind"] = bLCommon.GetKindTypeRewardEarnedForPayable(applMobiDone, drNewRow, rewardsDS.Tables[0]);
+                                    drNewRow["RewaQualKind"] = bLCommon.GetKindTypeRewardEarnedForPayable(businessDone, drNewRow, rewardsDS.Tables[0]);
                                 }
                                 else if (Convert.ToInt32(dr["RewaInceType"]) == 1) // Cash 
                                 {
-                                    rewardQualified = bLCommon.GetCashRewardEarnedForPayable(applMobiDone, drNewRow, rewardsDS.Tables[0]);
+                                    rewardQualified = bLCommon.GetCashRewardEarnedForPayable(businessDone, drNewRow, rewardsDS.Tables[0]);
                                 }
                             }
                             else
@@ -184,16 +182,16 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             drNewRow["RewaQual"] = rewardQualified;
                             // Returns the slab level used to word the next-slab reward, and sets
                             // nextLevelFromVal through the ref parameter.
-                            nextSlabLevel = GetNextLevel(applMobiDone, rewardsDS.Tables[0], ref nextLevelFromVal);
+                            nextSlabLevel = GetNextLevel(businessDone, rewardsDS.Tables[0], ref nextLevelFromVal);
                             drNewRow["NextLevel"] = nextLevelFromVal;
-                            shortageToNextSlab = GetShortageToNextSlab(applMobiDone, rewardsDS.Tables[0]);
+                            shortageToNextSlab = GetShortageToNextSlab(businessDone, rewardsDS.Tables[0]);
                             drNewRow["ShorNextSlab"] = shortageToNextSlab;
 
                             // A shortfall of 0 means there is no further slab, so RewaNextSlab is
                             // left unset for this row.
                             if (shortageToNextSlab != 0)
                             {
-                                drNewRow["RewaNextSlab"] = GetRewardNextSlab(applMobiDone, nextSlabLevel, drNewRow, rewardsDS.Tables[0]);
+                                drNewRow["RewaNextSlab"] = GetRewardNextSlab(businessDone, nextSlabLevel, drNewRow, rewardsDS.Tables[0]);
                             }
 
                             // Phone details are looked up only when the channel has an address.
@@ -208,13 +206,13 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             this.AddSalesChannelDetailsToRow(drNewRow, drSaleChannel);
 
                             // Commits the row's edits so the final table holds no pending changes.
-                            rewCommoPayabIndiTableFinal.AcceptChanges();
+                            channelPayaTable.AcceptChanges();
                         }
                     }
                 }
 
                 inceCompPayaDS = new DataSet();
-                inceCompPayaDS.Tables.Add(rewCommoPayabIndiTableFinal);
+                inceCompPayaDS.Tables.Add(channelPayaTable);
 
                 // The lookup works because the cloned table kept the source table's name.
                 if (inceCompPayaDS.Tables["REInceCompPayaTable"].Rows.Count != 0)
@@ -712,11 +710,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private IProcessReportDataEx CreateDALInstance()
         {
-            MFREOfficeDALFactory daLFactory;
+            MFREOfficeDALFactory dalFactory;
             try
             {
-                daLFactory = new MFREOfficeDALFactory(this.dataLibrary);
-                return daLFactory.GetMFREOfficeDALEx(Bralerio.Shared.VMGold.MF.REOffice.INCENTIVECOMPPAYABLESREPORT);
+                dalFactory = new MFREOfficeDALFactory(this.dataLibrary);
+                return dalFactory.GetMFREOfficeDALEx(Bralerio.Shared.VMGold.MF.REOffice.INCENTIVECOMPPAYABLESREPORT);
             }
             catch
             {
@@ -724,7 +722,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                daLFactory = null;
+                dalFactory = null;
             }
         }
     }

@@ -42,7 +42,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataTable incTable = null;
             string sDate = "";
             string eDate = "";
-            int shortage = 0;
+            int businessDone = 0;
             int shortageNextSlab = 0;
             double rewaqual = 0;
             int daysToGo = 0;
@@ -93,8 +93,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         // For basis 1 the value is an application count; for basis 2 it is the
                         // summed amount. The slab boundaries InceFrom and InceTo are compared with
                         // it in the same unit.
-                        shortage = GetBusinessDone(Convert.ToInt32(inceRow["InceId"]), Convert.ToInt32(inceRow["Basis"]), offerer, Convert.ToInt32(inceRow["AvaiFromID"]), sDate, eDate, minApplSize, minTurnOver);
-                        inceRow["BusinessDone"] = shortage;
+                        businessDone = GetBusinessDone(Convert.ToInt32(inceRow["InceId"]), Convert.ToInt32(inceRow["Basis"]), offerer, Convert.ToInt32(inceRow["AvaiFromID"]), sDate, eDate, minApplSize, minTurnOver);
+                        inceRow["BusinessDone"] = businessDone;
                         //Calculating days to go
                         if (Convert.ToDateTime(inceRow["EndDate"]) > System.DateTime.Now)
                         {
@@ -107,18 +107,18 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         }
                         inceRow["DaysToGo"] = daysToGo;
                         //Kind of reward
-                        if (shortage != 0)
+                        if (businessDone != 0)
                         {
                             // RewaInceType 2 is a kind reward stored as text, with no amount;
                             // 1 is an amount.
                             if (Convert.ToInt32(inceRow["RewaInceType"]) == 2)
                             {
-                                inceRow["RewaQualKind"] = GetKindTypeRewardQualifi(shortage, inceRow, dsReward.Tables[0]);
+                                inceRow["RewaQualKind"] = GetKindTypeRewardQualifi(businessDone, inceRow, dsReward.Tables[0]);
                                 rewaqual = 0;
                             }
                             else if (Convert.ToInt32(inceRow["RewaInceType"]) == 1)
                             {
-                                rewaqual = GetRewardQualifi(shortage, inceRow, dsReward.Tables[0]);
+                                rewaqual = GetRewardQualifi(businessDone, inceRow, dsReward.Tables[0]);
                             }
                         }
                         else
@@ -126,15 +126,15 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             rewaqual = 0;
                         }
                         inceRow["RewaQual"] = rewaqual;
-                        nextLevel = GetNextLevel(shortage, dsReward.Tables[0]);
+                        nextLevel = GetNextLevel(businessDone, dsReward.Tables[0]);
                         inceRow["NextLevel"] = nextLevel;
                         //Shortage to reach next slab
-                        shortageNextSlab = GetShortageToNextSlab(shortage, dsReward.Tables[0]);
+                        shortageNextSlab = GetShortageToNextSlab(businessDone, dsReward.Tables[0]);
                         inceRow["ShorNextSlab"] = shortageNextSlab;
                         //Incentive at next slab
                         if (shortageNextSlab != 0)
                         {
-                            inceRow["RewaNextSlab"] = GetRewardNextSlab(shortage, nextLevel, inceRow, dsReward.Tables[0]);
+                            inceRow["RewaNextSlab"] = GetRewardNextSlab(businessDone, nextLevel, inceRow, dsReward.Tables[0]);
                         }
                     }
 
@@ -191,12 +191,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
         }
         //Shortage to reach next slab
-        private int GetShortageToNextSlab(int businessDoneValue, DataTable applMobiDone)
+        private int GetShortageToNextSlab(int businessDoneValue, DataTable rewardTable)
         {
             int shortage = 0;
             try
             {
-                foreach (DataRow row in applMobiDone.Rows)
+                foreach (DataRow row in rewardTable.Rows)
                 {
                     // A null InceTo marks an open-ended top slab; values above its InceFrom need
                     // nothing more.
@@ -234,27 +234,27 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             return shortage;
         }
         //Next slab level
-        private int GetNextLevel(int businessDoneValue, DataTable applMobiDone)
+        private int GetNextLevel(int businessDoneValue, DataTable rewardTable)
         {
             int nextLevel = 0;
             try
             {
-                for (int i = 0; i <= applMobiDone.Rows.Count - 1; i++)
+                for (int i = 0; i <= rewardTable.Rows.Count - 1; i++)
                 {
-                    if (applMobiDone.Rows[i]["InceTo"] != DBNull.Value)
+                    if (rewardTable.Rows[i]["InceTo"] != DBNull.Value)
                     {
-                        if (businessDoneValue > Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]) && businessDoneValue <= Convert.ToInt32(applMobiDone.Rows[i]["InceTo"]))
+                        if (businessDoneValue > Convert.ToInt32(rewardTable.Rows[i]["InceFrom"]) && businessDoneValue <= Convert.ToInt32(rewardTable.Rows[i]["InceTo"]))
                         {
                             // The following row's start; the last slab has none, which leaves 0.
-                            if (i + 1 < applMobiDone.Rows.Count)
+                            if (i + 1 < rewardTable.Rows.Count)
                             {
-                                nextLevel = Convert.ToInt32(applMobiDone.Rows[i + 1]["InceFrom"]);
+                                nextLevel = Convert.ToInt32(rewardTable.Rows[i + 1]["InceFrom"]);
                             }
                             break;
                         }
-                        else if (businessDoneValue <= Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]))
+                        else if (businessDoneValue <= Convert.ToInt32(rewardTable.Rows[i]["InceFrom"]))
                         {
-                            nextLevel = Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]);
+                            nextLevel = Convert.ToInt32(rewardTable.Rows[i]["InceFrom"]);
                             if (businessDoneValue == 0)
                             {
                                 nextLevel = 1;
@@ -264,7 +264,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     }
                     else//Value to is null
                     {
-                        if (businessDoneValue > Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]))
+                        if (businessDoneValue > Convert.ToInt32(rewardTable.Rows[i]["InceFrom"]))
                         {
                             if (businessDoneValue == 0)
                             {
@@ -277,8 +277,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         }
                         else
                         {
-                            nextLevel = Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]);
-                            if (Convert.ToInt32(applMobiDone.Rows[i]["InceFrom"]) == 0)
+                            nextLevel = Convert.ToInt32(rewardTable.Rows[i]["InceFrom"]);
+                            if (Convert.ToInt32(rewardTable.Rows[i]["InceFrom"]) == 0)
                             {
                                 nextLevel = 1;
                             }
@@ -298,14 +298,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// description) of the first slab whose InceFrom is not yet passed is used; the text then
         /// depends on Basis, CalcOn and RewaInceUnit.
         /// </summary>
-        private string GetRewardNextSlab(int businessDoneValue, int nextLevel, DataRow inceRow, DataTable applMobiDone)
+        private string GetRewardNextSlab(int businessDoneValue, int nextLevel, DataRow inceRow, DataTable rewardTable)
         {
-            string getRewardNextSlab = "";
+            string rewardNextSlab = "";
             string kindReward = "";
             double reward = 0;
             try
             {
-                foreach (DataRow row in applMobiDone.Rows)
+                foreach (DataRow row in rewardTable.Rows)
                 {
                     reward = 0;
                     // A null RewaInceUnit is treated as a kind reward, and the slab description is
@@ -386,28 +386,28 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1)
                             {
-                                getRewardNextSlab = reward + " per application on all applications ";
+                                rewardNextSlab = reward + " per application on all applications ";
                             }
                             else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                             {
-                                getRewardNextSlab = reward + "% of application amount on all applications";
+                                rewardNextSlab = reward + "% of application amount on all applications";
                             }
                         }
                         else if (Convert.ToInt32(inceRow["CalcOn"]) == 2)
                         {
                             if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1)
                             {
-                                getRewardNextSlab = reward + " per application from application no. " + nextLevel;
+                                rewardNextSlab = reward + " per application from application no. " + nextLevel;
                             }
                             else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                             {
-                                getRewardNextSlab = reward + "% of application amount from application no. " + nextLevel;
+                                rewardNextSlab = reward + "% of application amount from application no. " + nextLevel;
                             }
                         }
                     }
                     else if (Convert.ToInt32(inceRow["RewaInceType"]) == 2)
                     {
-                        getRewardNextSlab = kindReward;
+                        rewardNextSlab = kindReward;
                     }
                 }
                 else if (Convert.ToInt32(inceRow["Basis"]) == 2)
@@ -419,32 +419,32 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1)
                             {
-                                getRewardNextSlab = "Rs." + reward;
+                                rewardNextSlab = "Rs." + reward;
                             }
                             else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                             {
-                                getRewardNextSlab = reward + "% of total amount mobilized";
+                                rewardNextSlab = reward + "% of total amount mobilized";
                             }
                         }
                         else if (Convert.ToInt32(inceRow["CalcOn"]) == 2)
                         {
                             if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 1)
                             {
-                                getRewardNextSlab = "Rs."+ reward;
+                                rewardNextSlab = "Rs."+ reward;
                             }
                             else if (Convert.ToInt32(inceRow["RewaInceUnit"]) == 2)
                             {
-                                getRewardNextSlab = reward + "% of mobilization beyond Rs." + nextLevel;
+                                rewardNextSlab = reward + "% of mobilization beyond Rs." + nextLevel;
                             }
                         }
                     }
                     else if (Convert.ToInt32(inceRow["RewaInceType"]) == 2)
                     {
-                        getRewardNextSlab = kindReward;
+                        rewardNextSlab = kindReward;
                     }
                 }
             
-                return getRewardNextSlab;
+                return rewardNextSlab;
             }
             catch
             {
@@ -456,13 +456,13 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// open-ended slab passed by it. A slab with a null description reuses the description of
         /// the previous row.
         /// </summary>
-        private string GetKindTypeRewardQualifi(int businessDoneValue, DataRow inceRow, DataTable applMobiDone)
+        private string GetKindTypeRewardQualifi(int businessDoneValue, DataRow inceRow, DataTable rewardTable)
         {
             string kindReward = "";
-            string rewardReward = "";
+            string qualifiedReward = "";
             try
             {
-                foreach (DataRow row in applMobiDone.Rows)
+                foreach (DataRow row in rewardTable.Rows)
                 {
                     if (row["RewaDesc"] != DBNull.Value)
                     {
@@ -472,19 +472,19 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     {
                         if (businessDoneValue > Convert.ToInt32(row["InceFrom"]) && businessDoneValue <= Convert.ToInt32(row["InceTo"]))
                         {
-                            rewardReward = kindReward;
+                            qualifiedReward = kindReward;
                         }
                     }
                     else
                     {
                         if (businessDoneValue > Convert.ToInt32(row["InceFrom"]))
                         {
-                            rewardReward = kindReward;
+                            qualifiedReward = kindReward;
                         }
                     }
 
                 }
-                return rewardReward;
+                return qualifiedReward;
             }
             catch
             {
@@ -493,7 +493,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
         }
         //Amount to be paid (Max qualifying amount)
-        private double GetRewardQualifi(int businessDoneValue, DataRow inceRow, DataTable applMobiDone)
+        private double GetRewardQualifi(int businessDoneValue, DataRow inceRow, DataTable rewardTable)
         {
             double rewardQualification = 0;
             double totAmount = 0;
@@ -504,7 +504,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             int sNo = 0;
             try
             {
-                foreach (DataRow row in applMobiDone.Rows)
+                foreach (DataRow row in rewardTable.Rows)
                 {
                     amount = 0;
                     amountPerApplication = 0;
@@ -720,14 +720,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         private double GetTotalAmount(int inceFrom, int inceTo)
         {
 
-            DataRow[] resultTable;
+            DataRow[] tranRows;
             double amountValue = 0;
             int fromRow = 0;
             try
             {
                 fromRow = inceFrom + 1;
-                resultTable = transTable.Select("TranId >= " + fromRow + "AND TranID <= " + inceTo);
-                foreach (DataRow row in resultTable)
+                tranRows = transTable.Select("TranId >= " + fromRow + "AND TranID <= " + inceTo);
+                foreach (DataRow row in tranRows)
                 {
                     amountValue = amountValue + Convert.ToDouble(row["Amount"]);
                 }
@@ -767,7 +767,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         {
             DataSet applDetails = null;
             ProcessParameters parameters = null;
-            int shortage = 0;
+            int businessDone = 0;
             int rowCount = 1;
             int totAmount = 0;
             try
@@ -802,18 +802,18 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             totAmount = Convert.ToInt32(applDetails.Tables[0].Compute("Sum(Amount)", ""));
                             if (totAmount >= minTurnOver)
                             {
-                                shortage = Convert.ToInt32(applDetails.Tables[0].Compute("Count(Amount)", ""));
+                                businessDone = Convert.ToInt32(applDetails.Tables[0].Compute("Count(Amount)", ""));
                             }
                         }
                         else
                         {
-                            shortage = Convert.ToInt32(applDetails.Tables[0].Compute("Count(Amount)", ""));
+                            businessDone = Convert.ToInt32(applDetails.Tables[0].Compute("Count(Amount)", ""));
 
                         }
                     }
                     else if (basis == 2)
                     {
-                        shortage = Convert.ToInt32(applDetails.Tables[0].Compute("Sum(Amount)", ""));
+                        businessDone = Convert.ToInt32(applDetails.Tables[0].Compute("Sum(Amount)", ""));
                     }
                 }
             }
@@ -821,7 +821,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             {
                 throw;
             }
-            return shortage;
+            return businessDone;
         }
 
         /// <summary>

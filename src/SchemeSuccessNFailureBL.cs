@@ -46,10 +46,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataSet paySource = null;
             DataTable schemeTable = null;
             DataTable saleschanTable = null;
-            DataRow newSubDaraset;
+            DataRow channelRow;
 
-            DataTable gl_successdataset = null;
-            DataTable gl_Faildataset = null;
+            DataTable successTable = null;
+            DataTable failureTable = null;
 
             string schemestarDate = "";
             string schemeEndDate = "";
@@ -58,7 +58,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             int salesChannelID = 0;
             int BusinessDone = 0;
             double RewaQual = 0;
-            int payableLevel = 0;
+            int totalAmount = 0;
             int RewaLeve = 0;
             bool IsQualified = false;
 
@@ -75,19 +75,19 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 // Clone copies only the schema, so both result tables start empty with the scheme
                 // columns. The channel columns are added before the second clone so that both
                 // tables get them.
-                gl_successdataset = schemeTable.Clone();
+                successTable = schemeTable.Clone();
 
-                AddSaleChannelColumns(gl_successdataset);
+                AddSaleChannelColumns(successTable);
 
-                gl_Faildataset = gl_successdataset.Clone();
+                failureTable = successTable.Clone();
 
                 // The sub reports bind to these table names.
-                gl_Faildataset.TableName = "RESchemFailureTable";
-                gl_successdataset.TableName = "RESchemSuccessTable";
+                failureTable.TableName = "RESchemFailureTable";
+                successTable.TableName = "RESchemSuccessTable";
 
                 objBLCom = new BLCommon();
 
-                bool isSIPNActiveForBasis = false;
+                bool isEligible = false;
 
                 foreach (DataRow schemeRow in schemeTable.Rows)
                 {
@@ -114,7 +114,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         miniMobiAmount = 0;
                     }
 
-                    isSIPNActiveForBasis = false;
+                    isEligible = false;
 
                     paySource = objBLCom.GetRewardDetail(Convert.ToInt32(schemeRow["IncePayaID"]), objIDAL);
 
@@ -131,13 +131,13 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         RewaLeve = 0;
 
                         salesChannelID = Convert.ToInt32(saleChannelRow["SaleChanID"]);
-                        isSIPNActiveForBasis = objBLCom.CheckSalesChannelEligibility(Convert.ToInt32(schemeRow["IncePayaID"]), salesChannelID, objIDAL);
+                        isEligible = objBLCom.CheckSalesChannelEligibility(Convert.ToInt32(schemeRow["IncePayaID"]), salesChannelID, objIDAL);
 
                         //Relased if sales channel is not eligible.
-                        if (!isSIPNActiveForBasis)
+                        if (!isEligible)
                             continue;
 
-                        BusinessDone = objBLCom.GetBusinessDoneForPayable(Convert.ToInt32(schemeRow["IncePayaID"]), Convert.ToInt32(schemeRow["Basis"]), schemestarDate, schemeEndDate, miniApplSize, miniMobiAmount, salesChannelID, objIDAL, ref payableLevel, ref IsQualified);
+                        BusinessDone = objBLCom.GetBusinessDoneForPayable(Convert.ToInt32(schemeRow["IncePayaID"]), Convert.ToInt32(schemeRow["Basis"]), schemestarDate, schemeEndDate, miniApplSize, miniMobiAmount, salesChannelID, objIDAL, ref totalAmount, ref IsQualified);
 
                         // Failure rows, and qualified rows with zero business done, keep a reward
                         // of 0.
@@ -147,8 +147,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             // ImportRow appends a copy of the scheme row. The last row of the
                             // table is that copy, and it is then filled with the channel results.
-                            gl_successdataset.ImportRow(schemeRow);
-                            newSubDaraset = gl_successdataset.Rows[gl_successdataset.Rows.Count - 1];
+                            successTable.ImportRow(schemeRow);
+                            channelRow = successTable.Rows[successTable.Rows.Count - 1];
 
                             if (BusinessDone != 0)
                             {
@@ -158,12 +158,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 // other type leaves the reward text empty.
                                 if (Convert.ToInt32(schemeRow["RewaInceType"]) == (int)INCENTIVETYPE.Kind)
                                 {
-                                    newSubDaraset["RewaQualKind"] = objBLCom.GetKindTypeRewardEarnedForPayable(BusinessDone, newSubDaraset, paySource.Tables[0], ref RewaLeve);
+                                    channelRow["RewaQualKind"] = objBLCom.GetKindTypeRewardEarnedForPayable(BusinessDone, channelRow, paySource.Tables[0], ref RewaLeve);
                                 }
                                 else if (Convert.ToInt32(schemeRow["RewaInceType"]) == (int)INCENTIVETYPE.Cash)
                                 {
-                                    RewaQual = objBLCom.GetCashRewardEarnedForPayable(BusinessDone, newSubDaraset, paySource.Tables[0], ref RewaLeve);
-                                    newSubDaraset["RewaQualKind"]="Rs."+ RewaQual.ToString();
+                                    RewaQual = objBLCom.GetCashRewardEarnedForPayable(BusinessDone, channelRow, paySource.Tables[0], ref RewaLeve);
+                                    channelRow["RewaQualKind"]="Rs."+ RewaQual.ToString();
 
                                 }
 
@@ -175,33 +175,33 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         }
                         else
                         {
-                            gl_Faildataset.ImportRow(schemeRow);
-                            newSubDaraset = gl_Faildataset.Rows[gl_Faildataset.Rows.Count - 1];
+                            failureTable.ImportRow(schemeRow);
+                            channelRow = failureTable.Rows[failureTable.Rows.Count - 1];
                         }
 
                         // These are set after either import, so success rows and failure rows
                         // carry the same figures.
-                        newSubDaraset["BusinessDone"] = BusinessDone;
-                        newSubDaraset["RewaQual"] = RewaQual;
-                        newSubDaraset["RewaLeve"] = RewaLeve;
-                        AddSalesChannelDetailsToRow(newSubDaraset, saleChannelRow);
+                        channelRow["BusinessDone"] = BusinessDone;
+                        channelRow["RewaQual"] = RewaQual;
+                        channelRow["RewaLeve"] = RewaLeve;
+                        AddSalesChannelDetailsToRow(channelRow, saleChannelRow);
                         // Accepting changes marks the new row as unchanged in the table it was
                         // added to.
                         if (IsQualified == true)
                         {
-                            gl_successdataset.AcceptChanges();
+                            successTable.AcceptChanges();
                         }
                         else
                         {
-                            gl_Faildataset.AcceptChanges();
+                            failureTable.AcceptChanges();
                         }
                     }
                 }
 
                 // Both result tables go into the source data set so the main report and the sub
                 // reports share one data set.
-                dataSource.Tables.Add(gl_successdataset);
-                dataSource.Tables.Add(gl_Faildataset);
+                dataSource.Tables.Add(successTable);
+                dataSource.Tables.Add(failureTable);
                 dataSource.DataSetName = "RESchemeSuccessNFailureDataset";
                 dataMembers = new DataMembers();
                 // If the scheme table is empty, no report member is returned, even though the two
