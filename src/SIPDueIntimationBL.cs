@@ -36,8 +36,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             IProcessReportData objIProcessReportData = null;
             ProcessParameter prcparam = null;
             string CurrDate = "";
-            DataTable dt1 = null;
-            DataRow add1 = null;
+            DataTable distinctTable = null;
+            DataRow newRow = null;
             DataTable dtSIPDueIntimation = new DataTable();
 
 
@@ -74,50 +74,50 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             // One distinct GrouCode and MembID pair per header row, so a member
                             // appearing under two groups gets a header in each.
-                            dt1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "GrouCode", "MembID");
+                            distinctTable = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "GrouCode", "MembID");
 
-                            foreach (DataRow dr in dt1.Rows)
+                            foreach (DataRow dr in distinctTable.Rows)
                             {
-                                add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                newRow = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
 
-                                add1["MembID"] = dr["MembID"];
-                                add1["GrouCode"] = dr["GrouCode"];
+                                newRow["MembID"] = dr["MembID"];
+                                newRow["GrouCode"] = dr["GrouCode"];
                                 // Sequence 1 marks detail rows, 0 the header and 2 the total; the
                                 // later sort relies on these values to place the header before the
                                 // details and the total after them. Indexing [0] throws if a
                                 // member has no Sequence 1 row.
-                                add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
+                                newRow["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
 
-                                add1["GrouID"] = 0;
-                                add1["SIPID"] = 0;
+                                newRow["GrouID"] = 0;
+                                newRow["SIPID"] = 0;
                                 // The header shows the member name followed by the group code in
                                 // brackets, for example "Name(G01)".
-                                add1["MemberName"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MemberName"]) + "(" + Convert.ToString(dr["GrouCode"]) + ")";
-                                add1["Sequence"] = 0;
-                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                newRow["MemberName"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MemberName"]) + "(" + Convert.ToString(dr["GrouCode"]) + ")";
+                                newRow["Sequence"] = 0;
+                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(newRow);
 
 
                                 // A total row is added only when a member has two or more detail
                                 // rows in this group; a single plan gets a header but no total.
                                 if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "' AND Sequence=1").Length > 1)
                                 {
-                                    add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
-                                    add1["GrouID"] = 0;
-                                    add1["MembID"] = dr["MembID"];
-                                    add1["GrouCode"] = dr["GrouCode"];
-                                    add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
-                                    add1["SIPID"] = 0;
-                                    add1["MemberName"] = "Total";
+                                    newRow = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                    newRow["GrouID"] = 0;
+                                    newRow["MembID"] = dr["MembID"];
+                                    newRow["GrouCode"] = dr["GrouCode"];
+                                    newRow["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND Sequence=1")[0]["MembInde"];
+                                    newRow["SIPID"] = 0;
+                                    newRow["MemberName"] = "Total";
                                     // The sum is filtered by MembID and GrouCode, so it runs after
                                     // the header row is added; that row leaves SIPAmount unset, and
                                     // SUM skips null values.
-                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "'");
+                                    newRow["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "'");
                                     // The count is taken from this group's Sequence 1 rows only, so
                                     // header and total rows added earlier are not counted. It goes
                                     // into the StarDate column so the report shows it there.
-                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "' AND Sequence=1").Length;
-                                    add1["Sequence"] = 2;
-                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                    newRow["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("MembID=" + dr["MembID"] + " AND GrouCode='" + dr["GrouCode"] + "' AND Sequence=1").Length;
+                                    newRow["Sequence"] = 2;
+                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(newRow);
                                 }
                             }
 
@@ -131,49 +131,49 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         else if (Convert.ToInt32(parameters.Item("isInvestorWise").Value) == 2)
                         {
 
-                            dt1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "SIPDueOn");
+                            distinctTable = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "SIPDueOn");
 
-                            foreach (DataRow dr in dt1.Rows)
+                            foreach (DataRow dr in distinctTable.Rows)
                             {
                                 // The display date string for this due date is taken from its
                                 // first detail row; the date-wise lookups below match on that
                                 // string.
                                 CurrDate = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueOn='" + dr["SIPDueOn"] + "'")[0]["SIPDueDate"]);
-                                add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                newRow = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
 
                                 // MembID is taken from any row with this date, including header
                                 // rows already added, and it only fills a column the report needs.
-                                add1["MembID"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "'")[0]["MembID"];
-                                add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["GrouCode"];
-                                add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["MembInde"];
-                                add1["GrouID"] = 0;
-                                add1["SIPID"] = 0;
-                                add1["SIPDueOn"] = dr["SIPDueOn"];
-                                add1["SIPDueDate"] = CurrDate;
-                                add1["Sequence"] = 0;
-                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                newRow["MembID"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "'")[0]["MembID"];
+                                newRow["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["GrouCode"];
+                                newRow["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["MembInde"];
+                                newRow["GrouID"] = 0;
+                                newRow["SIPID"] = 0;
+                                newRow["SIPDueOn"] = dr["SIPDueOn"];
+                                newRow["SIPDueDate"] = CurrDate;
+                                newRow["Sequence"] = 0;
+                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(newRow);
 
                                 // The total row is added only for dates with more than one detail
                                 // row.
                                 if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueOn='" + dr["SIPDueOn"] + "' AND Sequence=1").Length > 1)
                                 {
-                                    add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
-                                    add1["GrouID"] = 0;
+                                    newRow = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                    newRow["GrouID"] = 0;
                                     // MembID is set to 0 so the total row is not tied to any one
                                     // member.
-                                    add1["MembID"] = 0;
-                                    add1["SIPID"] = 0;
+                                    newRow["MembID"] = 0;
+                                    newRow["SIPID"] = 0;
 
-                                    add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["GrouCode"];
-                                    add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["MembInde"];
-                                    add1["SIPDueOn"] = dr["SIPDueOn"];
-                                    add1["MemberName"] = "Total";
+                                    newRow["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["GrouCode"];
+                                    newRow["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1")[0]["MembInde"];
+                                    newRow["SIPDueOn"] = dr["SIPDueOn"];
+                                    newRow["MemberName"] = "Total";
                                     // Sums every row whose display date matches. The header just
                                     // added has no SIPAmount, so only the detail amounts count.
-                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "SIPDueDate='" + CurrDate + "'");
-                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1").Length;
-                                    add1["Sequence"] = 2;
-                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                    newRow["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "SIPDueDate='" + CurrDate + "'");
+                                    newRow["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("SIPDueDate='" + CurrDate + "' AND Sequence=1").Length;
+                                    newRow["Sequence"] = 2;
+                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(newRow);
                                 }
                             }
 
@@ -188,43 +188,43 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         else if (Convert.ToInt32(parameters.Item("isInvestorWise").Value) == 3)
                         {
                             // One pass per distinct fund house (AMCID).
-                            dt1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "AMCID");
+                            distinctTable = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].DefaultView.ToTable(true, "AMCID");
 
-                            foreach (DataRow dr in dt1.Rows)
+                            foreach (DataRow dr in distinctTable.Rows)
                             {
-                                add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                newRow = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
 
                                 // Fills the key columns for the header from the fund house's first
                                 // row, using the first detail row for group code and member index.
-                                add1["MembID"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["MembID"];
-                                add1["GrouID"] = 0;
-                                add1["SIPID"] = 0;
-                                add1["AMC"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["AMC"]);
-                                add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["GrouCode"];
-                                add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["MembInde"];
-                                add1["Sequence"] = 0;
-                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                newRow["MembID"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["MembID"];
+                                newRow["GrouID"] = 0;
+                                newRow["SIPID"] = 0;
+                                newRow["AMC"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["AMC"]);
+                                newRow["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["GrouCode"];
+                                newRow["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["MembInde"];
+                                newRow["Sequence"] = 0;
+                                dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(newRow);
 
                                 // The header row just added has no AMCID, so as in the other
                                 // groupings only detail rows count: a fund house with one detail
                                 // row gets no total row.
                                 if (dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"]).Length > 1)
                                 {
-                                    add1 = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
-                                    add1["GrouID"] = 0;
-                                    add1["MembID"] = 0;
-                                    add1["SIPID"] = 0;
+                                    newRow = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].NewRow();
+                                    newRow["GrouID"] = 0;
+                                    newRow["MembID"] = 0;
+                                    newRow["SIPID"] = 0;
 
-                                    add1["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["GrouCode"];
-                                    add1["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["MembInde"];
-                                    add1["AMC"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["AMC"]);
-                                    add1["MemberName"] = "Total";
+                                    newRow["GrouCode"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["GrouCode"];
+                                    newRow["MembInde"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1")[0]["MembInde"];
+                                    newRow["AMC"] = Convert.ToString(dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"])[0]["AMC"]);
+                                    newRow["MemberName"] = "Total";
                                     // Filters only on AMCID; the header row has no SIPAmount, so
                                     // the sum is still just the detail amounts.
-                                    add1["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "AMCID=" + dr["AMCID"]);
-                                    add1["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1").Length;
-                                    add1["Sequence"] = 2;
-                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(add1);
+                                    newRow["SIPAmount"] = dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Compute("SUM(SIPAmount)", "AMCID=" + dr["AMCID"]);
+                                    newRow["StarDate"] = "SIP Count : " + dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Select("AMCID=" + dr["AMCID"] + " AND Sequence=1").Length;
+                                    newRow["Sequence"] = 2;
+                                    dsSIPDueIntimation.Tables["RESIPDueIntimationTable"].Rows.Add(newRow);
                                 }
                             }
 
@@ -301,14 +301,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataSet dsResult = null;
             DataTable dttransaction = null;
             DataTable dtDividend = null;
-            DataTable diifereCloned = null;
+            DataTable heldLotsTable = null;
             Decimal DebitUnits = 0;
             bool addRow = false;
             bool toNeedReduceUnits = false;
             DataRow drDividend = null;
-            int foliePrev = 0, fundPrev = 0;
+            int folioPrev = 0, fundPrev = 0;
             DataRow[] selRows;
-            decimal dvdncompl, divdamt, mulbalunt, blncunts, outdvdn, totdividnd = 0, dbtddiounts = 0, ttltotdividnd = 0;
+            decimal reinvestedDividend, dividendAmount, lotUnits, unitsBeforeDividend, lotDividend, payoutDividend = 0, totalReinvested = 0, totalPayout = 0;
             DataRow[] fltRows;
             double GrandTotal = 0;
 
@@ -322,9 +322,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 #region Transaction Data Clone and its Results
                 // Copies the transaction table's columns and adds two dividend columns; only rows
                 // that still hold units are copied into it.
-                diifereCloned = dttransaction.Clone();
-                diifereCloned.Columns.Add("DiviRE", typeof(double));
-                diifereCloned.Columns.Add("DiviPayout", typeof(double));
+                heldLotsTable = dttransaction.Clone();
+                heldLotsTable.Columns.Add("DiviRE", typeof(double));
+                heldLotsTable.Columns.Add("DiviPayout", typeof(double));
 
                 foreach (DataRow dr in dttransaction.Rows)
                 {
@@ -332,9 +332,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     // The redeemed-unit pool is reset whenever the folio or fund changes. This
                     // assumes transactions come grouped by folio and fund in date order, oldest
                     // first.
-                    if (foliePrev != Convert.ToInt32(dr["FoliID"]) || !(fundPrev == Convert.ToInt32(dr["FundID"])))
+                    if (folioPrev != Convert.ToInt32(dr["FoliID"]) || !(fundPrev == Convert.ToInt32(dr["FundID"])))
                     {
-                        foliePrev = Convert.ToInt32(dr["FoliID"]);
+                        folioPrev = Convert.ToInt32(dr["FoliID"]);
                         fundPrev = Convert.ToInt32(dr["FundID"]);
                         if (dtDividend.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"]).Length > 0)
                         {
@@ -363,7 +363,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             // dr["BalanceUnits"] see only the units that remain.
                             dr["BalanceUnits"] = Convert.ToDecimal(dr["BalanceUnits"]) - DebitUnits;
                             DebitUnits = 0;
-                            drDividend = diifereCloned.NewRow();
+                            drDividend = heldLotsTable.NewRow();
                             drDividend = AddNewRowValues(dr, drDividend);
                             addRow = true;
                             toNeedReduceUnits = true;
@@ -371,7 +371,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     }
                     else
                     {
-                        drDividend = diifereCloned.NewRow();
+                        drDividend = heldLotsTable.NewRow();
                         drDividend = AddNewRowValues(dr, drDividend);
                         addRow = true;
                         toNeedReduceUnits = false;
@@ -386,7 +386,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             // at 12.5 gives 375.00.
                             drDividend["Amount"] = Math.Round(Convert.ToDecimal(drDividend["BalanceUnits"]) * Convert.ToDecimal(drDividend["PurchaseNAV"]), 2);
                         }
-                        dvdncompl = 0;
+                        reinvestedDividend = 0;
                         // Uses the reinvestment rows with TranTypeID 4 dated after this inflow.
                         // The date is compared as text inside the filter expression.
                         selRows = dttransaction.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"] + " AND TranTypeID=4 AND TranDate>'" + dr["TranDate"] + "'");
@@ -395,28 +395,28 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             foreach (DataRow drTemp in selRows)
                             {
-                                divdamt = Convert.ToDecimal(drTemp["Amount"]);
-                                mulbalunt = Convert.ToDecimal(dr["BalanceUnits"]);
-                                blncunts = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
+                                dividendAmount = Convert.ToDecimal(drTemp["Amount"]);
+                                lotUnits = Convert.ToDecimal(dr["BalanceUnits"]);
+                                unitsBeforeDividend = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
 
                                 // Each dividend is shared out by holding: dividend divided by
                                 // units held before it, times this lot's units. For example, 1000
                                 // over 500 units times 30 units gives 60. A zero unit balance
                                 // throws a divide-by-zero error.
-                                outdvdn = Decimal.Divide(divdamt, blncunts) * mulbalunt;
-                                dvdncompl = dvdncompl + outdvdn;
+                                lotDividend = Decimal.Divide(dividendAmount, unitsBeforeDividend) * lotUnits;
+                                reinvestedDividend = reinvestedDividend + lotDividend;
                             }
 
                             // Math.Round on a decimal rounds to the nearest even whole number at
                             // .5.
-                            drDividend["DiviRE"] = Math.Round(dvdncompl);
+                            drDividend["DiviRE"] = Math.Round(reinvestedDividend);
                         }
                         else
                         {
                             drDividend["DiviRE"] = 0;
                         }
 
-                        totdividnd = 0;
+                        payoutDividend = 0;
                         // Payout rows with TranTypeID 11 are taken from the dividend table, not
                         // from the transaction table.
                         fltRows = dtDividend.Select("FoliID=" + dr["FoliID"] + " AND FundID=" + dr["FundID"] + " AND TranTypeID=11 AND TranDate>'" + dr["TranDate"] + "'");
@@ -424,16 +424,16 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         {
                             foreach (DataRow drTemp in fltRows)
                             {
-                                divdamt = Convert.ToDecimal(drTemp["Amount"]);
-                                mulbalunt = Convert.ToDecimal(dr["BalanceUnits"]);
-                                blncunts = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
+                                dividendAmount = Convert.ToDecimal(drTemp["Amount"]);
+                                lotUnits = Convert.ToDecimal(dr["BalanceUnits"]);
+                                unitsBeforeDividend = GetBalanceUnitsBeforeDividend(Convert.ToInt32(dr["MembID"]), Convert.ToInt32(dr["FoliID"]), Convert.ToInt32(dr["FundID"]), Convert.ToDateTime(drTemp["TranDate"]));
 
-                                outdvdn = Decimal.Divide(divdamt, blncunts) * mulbalunt;
-                                totdividnd = totdividnd + outdvdn;
+                                lotDividend = Decimal.Divide(dividendAmount, unitsBeforeDividend) * lotUnits;
+                                payoutDividend = payoutDividend + lotDividend;
 
                             }
 
-                            drDividend["DiviPayout"] = Math.Round(totdividnd);
+                            drDividend["DiviPayout"] = Math.Round(payoutDividend);
                         }
                         else
                         {
@@ -441,29 +441,29 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         }
                         if (drDividend != null)
                         {
-                            diifereCloned.Rows.Add(drDividend);
+                            heldLotsTable.Rows.Add(drDividend);
                         }
                     }
                 }
 
                 // Only rows with TranTypeID 3 count towards the total; every other copied row is
                 // dropped before summing.
-                selRows = diifereCloned.Select("TranTypeID<>3");
+                selRows = heldLotsTable.Select("TranTypeID<>3");
                 if (selRows != null && selRows.Length > 0)
                 {
                     foreach (DataRow dr in selRows)
                     {
-                        diifereCloned.Rows.Remove(dr);
+                        heldLotsTable.Rows.Remove(dr);
                     }
                 }
-                if (diifereCloned != null && diifereCloned.Rows.Count > 0)
+                if (heldLotsTable != null && heldLotsTable.Rows.Count > 0)
                 {
                     // If no rows are left, both totals stay 0 and the method returns 0.
-                    dbtddiounts = Convert.ToDecimal(diifereCloned.Compute("SUM(DiviRE)", ""));
-                    ttltotdividnd = Convert.ToDecimal(diifereCloned.Compute("SUM(DiviPayout)", ""));
+                    totalReinvested = Convert.ToDecimal(heldLotsTable.Compute("SUM(DiviRE)", ""));
+                    totalPayout = Convert.ToDecimal(heldLotsTable.Compute("SUM(DiviPayout)", ""));
 
                 }
-                GrandTotal = Convert.ToDouble(dbtddiounts + ttltotdividnd);
+                GrandTotal = Convert.ToDouble(totalReinvested + totalPayout);
                 #endregion
 
             }

@@ -64,11 +64,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             {
                                 double XIRR;
                                 double creditAmt = 0;
-                                double debitAmout = 0;
+                                double investedAmount = 0;
                                 double absret = 0;
                                 // The amount redeemed; none gives 0.
-                                double amt= dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"]);
-                                debitAmout = dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["CreditAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["CreditAmount"]);
+                                double redeemedAmount= dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["DebitAmount"]);
+                                investedAmount = dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["CreditAmount"] == DBNull.Value ? 0 : Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["CreditAmount"]);
                                 double Actualamt = Math.Round(Convert.ToDouble(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["MarketValue"].ToString()), 0);
                                 int sAMCid = Convert.ToInt32(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["AMCID"]);
                                 int cFoliID = Convert.ToInt32(dsSIPExpiry.Tables["sipExpiryTable"].Rows[count]["FoliID"]);
@@ -84,9 +84,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                 }
                                 // absret stays 0 unless the net investment is positive, which
                                 // prevents dividing by zero or by a negative.
-                                if (debitAmout-creditAmt>0)
+                                if (investedAmount-creditAmt>0)
                                 {
-                                    absret = ((Actualamt + Math.Abs(amt - (creditAmt))) - (Math.Abs(debitAmout) - creditAmt)) * 100 / (debitAmout - creditAmt);
+                                    absret = ((Actualamt + Math.Abs(redeemedAmount - (creditAmt))) - (Math.Abs(investedAmount) - creditAmt)) * 100 / (investedAmount - creditAmt);
                                 }
                                 // The 3 is passed straight through to the shared XIRR routine. The
                                 // market value used is rounded to the nearest whole number.

@@ -43,14 +43,14 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataTable dtReversals = null;
             DataTable dtReport;
             DataRow drSIP;
-            DataRow[] drReverseal;
+            DataRow[] reversalRows;
 
             int iCnt = 0;
             int iMembID = 0;
-            double o_iRevSIPUnits = 0;
-            double o_iRevSIPAmount = 0;
-            double o_iRevSTPUnits = 0;
-            double o_iRevSTPAmount = 0;
+            double subtotalSIPUnits = 0;
+            double subtotalSIPAmount = 0;
+            double subtotalSTPUnits = 0;
+            double subtotalSTPAmount = 0;
 
             //Set the Log location
             StringBuilder sbLog = new StringBuilder();
@@ -106,19 +106,19 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         // "Units=-12.5 AND Amount=5000". The values go in as text, so a negative
                         // Units value yields "--", and the date must compare as the dd/MMM/yyyy
                         // string.
-                        drReverseal = dtReversals.Select("TranDate='" + Convert.ToDateTime(drSIPReg["TranDate"]).ToString("dd/MMM/yyyy") +
+                        reversalRows = dtReversals.Select("TranDate='" + Convert.ToDateTime(drSIPReg["TranDate"]).ToString("dd/MMM/yyyy") +
                             "' AND FoliID=" + drSIPReg["FoliID"].ToString() +
                             " AND FundID=" + drSIPReg["FundID"].ToString() +
                             " AND Units=-" + drSIPReg["Units"].ToString() +
                             " AND Amount=" + drSIPReg["Amount"].ToString());
 
-                        if (drReverseal.Count() > 0)
+                        if (reversalRows.Count() > 0)
                         {
                             drSIP = null;
                             drSIP = dtReport.NewRow();
                             // The transaction type of the original row, not the reversal row,
                             // chooses the SIP or STP columns for the reversal.
-                            drSIP = AddReversalRow(drReverseal[0], drSIP, Convert.ToInt32(drSIPReg["TranTypeID"]));
+                            drSIP = AddReversalRow(reversalRows[0], drSIP, Convert.ToInt32(drSIPReg["TranTypeID"]));
                             dtReport.Rows.Add(drSIP);
                         }
                     }
@@ -135,24 +135,24 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         // and MembID null, so they never match this filter either. SUM over no
                         // rows is DBNull, which is turned into 0.
                         if (dtReport.Compute("SUM(SIPUnits)", "MembID=" + iMembID + " AND IsReve=0") != DBNull.Value)
-                            o_iRevSIPUnits = Convert.ToDouble(dtReport.Compute("SUM(SIPUnits)", "MembID=" + iMembID + " AND IsReve=0"));
+                            subtotalSIPUnits = Convert.ToDouble(dtReport.Compute("SUM(SIPUnits)", "MembID=" + iMembID + " AND IsReve=0"));
                         else
-                            o_iRevSIPUnits = 0;
+                            subtotalSIPUnits = 0;
 
                         if (dtReport.Compute("SUM(SIPAmount)", "MembID=" + iMembID + " AND IsReve=0") != DBNull.Value)
-                            o_iRevSIPAmount = Convert.ToDouble(dtReport.Compute("SUM(SIPAmount)", "MembID=" + iMembID + " AND IsReve=0"));
+                            subtotalSIPAmount = Convert.ToDouble(dtReport.Compute("SUM(SIPAmount)", "MembID=" + iMembID + " AND IsReve=0"));
                         else
-                            o_iRevSIPAmount = 0;
+                            subtotalSIPAmount = 0;
 
                         if (dtReport.Compute("SUM(STPUnits)", "MembID=" + iMembID + " AND IsReve=0") != DBNull.Value)
-                            o_iRevSTPUnits = Convert.ToDouble(dtReport.Compute("SUM(STPUnits)", "MembID=" + iMembID + " AND IsReve=0"));
+                            subtotalSTPUnits = Convert.ToDouble(dtReport.Compute("SUM(STPUnits)", "MembID=" + iMembID + " AND IsReve=0"));
                         else
-                            o_iRevSTPUnits = 0;
+                            subtotalSTPUnits = 0;
 
                         if (dtReport.Compute("SUM(STPAmount)", "MembID=" + iMembID + " AND IsReve=0") != DBNull.Value)
-                            o_iRevSTPAmount = Convert.ToDouble(dtReport.Compute("SUM(STPAmount)", "MembID=" + iMembID + " AND IsReve=0"));
+                            subtotalSTPAmount = Convert.ToDouble(dtReport.Compute("SUM(STPAmount)", "MembID=" + iMembID + " AND IsReve=0"));
                         else
-                            o_iRevSTPAmount = 0;
+                            subtotalSTPAmount = 0;
 
 
                         drSIP = null;
@@ -160,10 +160,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         // stays null, and the report layer has to tell subtotal rows apart by
                         // that.
                         drSIP = dtReport.NewRow();
-                        drSIP["SIPUnits"] = o_iRevSIPUnits;
-                        drSIP["SIPAmount"] = o_iRevSIPAmount;
-                        drSIP["STPUnits"] = o_iRevSTPUnits;
-                        drSIP["STPAmount"] = o_iRevSTPAmount;
+                        drSIP["SIPUnits"] = subtotalSIPUnits;
+                        drSIP["SIPAmount"] = subtotalSIPAmount;
+                        drSIP["STPUnits"] = subtotalSTPUnits;
+                        drSIP["STPAmount"] = subtotalSTPAmount;
                         dtReport.Rows.Add(drSIP);
                     }
 
