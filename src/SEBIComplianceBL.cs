@@ -73,10 +73,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataSet dsLoadData = null;
             bool boolAllExem = false;
             decimal nonExemUnit = 0;
-            TimeSpan span1;
+            TimeSpan daysSpan;
             int distID = 0;
-            DataTable dataTable2 = null;
-            DataTable dataTable3 = null;
+            DataTable turnOverRatioTable = null;
+            DataTable turnOverRatioCopy = null;
             IProcessReportData iprocessReportData = null;
 
             try
@@ -98,7 +98,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     // The second table is kept aside here because the data set is replaced later,
                     // and a copy of it is appended to the final result as "TurnOverRatio".
                     if (dataSet.Tables.Count>1)
-                        dataTable2 = dataSet.Tables[1];
+                        turnOverRatioTable = dataSet.Tables[1];
                     string startDate = "";
                     string endDate = "";
                     startDate = Convert.ToString(DBLibrary.IsNull(parameters.Item("StartDate").Value, typeof(string)));
@@ -234,11 +234,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     drFinal = dtRedeem.NewRow();
                                 }
 
-                                // Despite the names, redemDate holds the purchase date and purDate
-                                // the redemption date here; both are reassigned correctly further
-                                // down.
-                                redemDate = Convert.ToDateTime(DBLibrary.IsNull(dRow["TranDate"], typeof(DateTime), new DateTime(1900,1,1)));
-                                purDate = Convert.ToDateTime(dr["RedemDate"]);
+                                purDate = Convert.ToDateTime(DBLibrary.IsNull(dRow["TranDate"], typeof(DateTime), new DateTime(1900,1,1)));
+                                redemDate = Convert.ToDateTime(dr["RedemDate"]);
                                 // The holding period in days passed to the load lookup runs from
                                 // the purchase transaction date to the redemption date.
                                 span = Convert.ToDateTime(dr["RedemDate"]).Subtract(Convert.ToDateTime(dRow["TranDate"]));
@@ -254,7 +251,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                         param.Add(new ProcessParameter("ChkTranLoad", 0));
                                         param.Add(new ProcessParameter("FundID", Convert.ToInt32(dr["FundID"])));
                                         param.Add(new ProcessParameter("DayDiff", span.Days));
-                                        param.Add(new ProcessParameter("RedeemDate", purDate));
+                                        param.Add(new ProcessParameter("RedeemDate", redemDate));
                                         param.Add(new ProcessParameter("OldFundID", dr["OldFundID"]));
                                         // The SIP registration date, when present, stands in for
                                         // the purchase date in the load lookup.
@@ -382,8 +379,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                                     // falls back to the year 1900.
                                     purDate = Convert.ToDateTime(DBLibrary.IsNull(drTemp["PurcDate"], typeof(DateTime), new DateTime(1900, 1, 1)));
                                     redemDate = Convert.ToDateTime(drTemp["RedemDate"]);
-                                    span1 = redemDate - purDate;
-                                    drTemp["Days"] = span1.Days;
+                                    daysSpan = redemDate - purDate;
+                                    drTemp["Days"] = daysSpan.Days;
                                     dtRedeem.Rows.Add(drTemp);
                                 }
                                 // dtSTT is only a per-lot staging table, so it is cleared after
@@ -411,10 +408,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                     /*** filter records where LoadFlag is one ***/
 
-                    DataView dr1 = dtRedeem.DefaultView;
+                    DataView loadedView = dtRedeem.DefaultView;
                     // Keeps only the loaded, non-exempt portions for the totals below.
-                    dr1.RowFilter = "LoadFlag IN (1)";
-                    dtRedeem = dr1.ToTable();
+                    loadedView.RowFilter = "LoadFlag IN (1)";
+                    dtRedeem = loadedView.ToTable();
 
                     // This second fetch replaces both the caller's parameters and the data set
                     // with the summary rows that the totals are written into.
@@ -450,10 +447,10 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         dataSet.Tables[0].Columns.Remove("Foliid");
                         dataSet.Tables[0].Columns.Remove("FundID");
 
-                        if (dataTable2 != null && dataTable2.Rows.Count > 0)
+                        if (turnOverRatioTable != null && turnOverRatioTable.Rows.Count > 0)
                         {
-                            dataTable3 = dataTable2.Copy();
-                            dataSet.Tables.Add(dataTable3);
+                            turnOverRatioCopy = turnOverRatioTable.Copy();
+                            dataSet.Tables.Add(turnOverRatioCopy);
                             dataSet.Tables[1].TableName = "TurnOverRatio";
                         }
 

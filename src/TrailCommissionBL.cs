@@ -58,7 +58,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataSet mainDataSet = null;
             DataTable mainTable = null;
             DataSet inwardOutwardDataSet = null;
-            DataTable transactionTable = null;
+            DataTable fundTable = null;
             DataTable inwardTable = null;
             DataTable outwardTable = null;
             DataRow[] outwardRows = null;
@@ -90,19 +90,19 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                 // Distinct fund ids from the main rows, so the daily NAV table is built once per
                 // fund and not once per folio.
-                transactionTable = new DataTable();
-                transactionTable.Columns.Add("FundId", typeof(int));
+                fundTable = new DataTable();
+                fundTable.Columns.Add("FundId", typeof(int));
 
                 foreach (DataRow row in mainTable.Rows)
                 {
                     // Linear search on each row, so this step grows quadratically with the number
                     // of folio rows.
-                    DataRow[] rows = transactionTable.Select("FundId = " + Convert.ToInt32(row["FundId"]));
+                    DataRow[] rows = fundTable.Select("FundId = " + Convert.ToInt32(row["FundId"]));
                     if (rows.Length == 0)
                     {
-                        DataRow transactionRow = transactionTable.NewRow();
-                        transactionRow["FundId"] = row["FundId"];
-                        transactionTable.Rows.Add(transactionRow);
+                        DataRow fundRow = fundTable.NewRow();
+                        fundRow["FundId"] = row["FundId"];
+                        fundTable.Rows.Add(fundRow);
                     }
                 }
 
@@ -168,12 +168,12 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     inwardTransactionFilter = "1=1";
                 }
 
-                foreach (DataRow transactionRow in transactionTable.Rows)
+                foreach (DataRow fundRow in fundTable.Rows)
                 {
-                    outwardRows = mainTable.Select("FundID = " + transactionRow["FundID"]);
+                    outwardRows = mainTable.Select("FundID = " + fundRow["FundID"]);
                     // Must run before the folio loop, because GetCNAV reads the table this builds
                     // for the current fund.
-                    SetCNAV(startDate, endDate, Convert.ToInt32(transactionRow["FundID"]));
+                    SetCNAV(startDate, endDate, Convert.ToInt32(fundRow["FundID"]));
                     foreach (DataRow row in outwardRows)
                     {
                         //********GET ALL INWARD AND OUTWARD FOR A FUND AND AMC****
@@ -188,24 +188,24 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         calCulatedFIFOTable = CalCulateFIFO(inwardTable, outwardTable);
                         //Get Inward Outward Table
 
-                        foreach (DataRow transaactionRow in inwardOutwardTable.Rows)
+                        foreach (DataRow periodRow in inwardOutwardTable.Rows)
                         {
                             // The period rows are copied into the FIFO table so they share its
                             // schema. They take part in the second pass without having gone
                             // through the first.
                             inwardRow = calCulatedFIFOTable.NewRow();
-                            inwardRow["SrNo"] = transaactionRow["SrNo"];
-                            inwardRow["TranTypeID"] = transaactionRow["TranTypeId"];
-                            inwardRow["TranDate"] = transaactionRow["TranDate"];
-                            inwardRow["DistId"] = transaactionRow["DistId"];
-                            inwardRow["DistName"] = transaactionRow["DistName"];
-                            inwardRow["ARN"] = transaactionRow["ARN"];
-                            inwardRow["BranId"] = transaactionRow["BranId"];
-                            inwardRow["SaleChanId"] = transaactionRow["SaleChanId"];
-                            inwardRow["BrokFromId"] = transaactionRow["BrokFromId"];
-                            inwardRow["Units"] = transaactionRow["Units"];
-                            inwardRow["AdjUnits"] = transaactionRow["AdjUnits"];
-                            inwardRow["TranAdjUnits"] = transaactionRow["TranAdjUnits"];
+                            inwardRow["SrNo"] = periodRow["SrNo"];
+                            inwardRow["TranTypeID"] = periodRow["TranTypeId"];
+                            inwardRow["TranDate"] = periodRow["TranDate"];
+                            inwardRow["DistId"] = periodRow["DistId"];
+                            inwardRow["DistName"] = periodRow["DistName"];
+                            inwardRow["ARN"] = periodRow["ARN"];
+                            inwardRow["BranId"] = periodRow["BranId"];
+                            inwardRow["SaleChanId"] = periodRow["SaleChanId"];
+                            inwardRow["BrokFromId"] = periodRow["BrokFromId"];
+                            inwardRow["Units"] = periodRow["Units"];
+                            inwardRow["AdjUnits"] = periodRow["AdjUnits"];
+                            inwardRow["TranAdjUnits"] = periodRow["TranAdjUnits"];
 
                             calCulatedFIFOTable.Rows.Add(inwardRow);
                         }
@@ -544,15 +544,15 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataRow[] inwardRows = null;
             int index = 0;
             DataRow[] rows = null;
-            DataTable tranIwardsTable = null;
-            DataRow[] inwardRow = null;
+            DataTable tranInwardsTable = null;
+            DataRow[] filteredRows = null;
 
             try
             {
                 // Compounds the first pass: units left after both sets of adjustments.
                 inwardTable.Columns.Add("BalanceUnitsTransaction", typeof(decimal), "BalanceUnits - TranAdjUnits");
                 DesignRedemptionTable();
-                tranIwardsTable = inwardTable.Clone();
+                tranInwardsTable = inwardTable.Clone();
 
                 for (int i = 0; i <= outwardTable.Rows.Count - 1; i++)
                 {
@@ -622,29 +622,29 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 
                 // The lookup filter is applied only after FIFO, so redemptions are matched against
                 // every inward whatever the branch or distributor.
-                inwardRow = inwardTable.Select(filter);
+                filteredRows = inwardTable.Select(filter);
 
-                foreach (DataRow row in inwardRow)
+                foreach (DataRow row in filteredRows)
                 {
-                    DataRow inwardRows1 = tranIwardsTable.NewRow();
-                    inwardRows1["SrNo"] = row["SrNo"];
-                    inwardRows1["TranTypeID"] = row["TranTypeId"];
-                    inwardRows1["TranDate"] = row["TranDate"];
-                    inwardRows1["DistId"] = row["DistId"];
-                    inwardRows1["DistName"] = row["DistName"];
-                    inwardRows1["ARN"] = row["ARN"];
-                    inwardRows1["BranId"] = row["BranId"];
-                    inwardRows1["SaleChanId"] = row["SaleChanId"];
-                    inwardRows1["BrokFromId"] = row["BrokFromId"];
-                    inwardRows1["Units"] = row["Units"];
-                    inwardRows1["AdjUnits"] = row["AdjUnits"];
-                    inwardRows1["TranAdjUnits"] = row["TranAdjUnits"];
-                    inwardRows1["BalanceDateUpto"] = row["BalanceDateUpto"];
-                    inwardRows1["BalanceUnits"] = row["BalanceUnits"];
-                    inwardRows1["BalanceUnitsTransaction"] = row["BalanceUnitsTransaction"];
-                    tranIwardsTable.Rows.Add(inwardRows1);
+                    DataRow tranInwardRow = tranInwardsTable.NewRow();
+                    tranInwardRow["SrNo"] = row["SrNo"];
+                    tranInwardRow["TranTypeID"] = row["TranTypeId"];
+                    tranInwardRow["TranDate"] = row["TranDate"];
+                    tranInwardRow["DistId"] = row["DistId"];
+                    tranInwardRow["DistName"] = row["DistName"];
+                    tranInwardRow["ARN"] = row["ARN"];
+                    tranInwardRow["BranId"] = row["BranId"];
+                    tranInwardRow["SaleChanId"] = row["SaleChanId"];
+                    tranInwardRow["BrokFromId"] = row["BrokFromId"];
+                    tranInwardRow["Units"] = row["Units"];
+                    tranInwardRow["AdjUnits"] = row["AdjUnits"];
+                    tranInwardRow["TranAdjUnits"] = row["TranAdjUnits"];
+                    tranInwardRow["BalanceDateUpto"] = row["BalanceDateUpto"];
+                    tranInwardRow["BalanceUnits"] = row["BalanceUnits"];
+                    tranInwardRow["BalanceUnitsTransaction"] = row["BalanceUnitsTransaction"];
+                    tranInwardsTable.Rows.Add(tranInwardRow);
                 }
-                return tranIwardsTable;
+                return tranInwardsTable;
             }
             catch
             {
@@ -817,7 +817,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             ProcessParameters parameters = null;
             DataRow[] rows;
             DataView dv;
-            bool flag = false;
+            bool isNAVMissing = false;
             try
             {
                 TimeSpan timeSpan = Convert.ToDateTime(endDate) - Convert.ToDateTime(startDate);
@@ -854,21 +854,21 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             }
                             else
                             {
-                                flag = true;
+                                isNAVMissing = true;
                             }
                         }
                         else
                         {
-                            flag = true;
+                            isNAVMissing = true;
                         }
                     }
                     else
                     {
-                        flag = true;
+                        isNAVMissing = true;
                     }
-                    if (flag)
+                    if (isNAVMissing)
                     {
-                        flag = false;
+                        isNAVMissing = false;
                         // A gap on the first day takes the latest NAV before the period, or 0 if
                         // there is none.
                         if (cNAVTable.Rows.Count == 0)

@@ -459,7 +459,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             int lastRowIndex = 0;
             double tempUnits;
             DataRow[] greaterRows = null;
-            DataTable transactionDistinctFundsTable=null;
+            DataTable tranInwardsTable=null;
             DataRow[] rows=null;
 
             try
@@ -470,7 +470,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 // Rebuilt for each folio, so remainders never carry over from one folio to the
                 // next.
                 DesignRedemptionTable();
-                 transactionDistinctFundsTable = inwardTable.Clone();
+                 tranInwardsTable = inwardTable.Clone();
                 
                 for (int outwardIndex = 0; outwardIndex <= outwardTable.Rows.Count - 1; outwardIndex++)
                 {
@@ -540,7 +540,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 rows = inwardTable.Select(filter);
                 foreach (DataRow row in rows)
                 {
-                    newRow = transactionDistinctFundsTable.NewRow();
+                    newRow = tranInwardsTable.NewRow();
                     newRow["SrNo"] = row["SrNo"];
                     newRow["TranTypeID"] = row["TranTypeId"];
                     newRow["TranDate"] = row["TranDate"];
@@ -551,9 +551,9 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     newRow["BalanceDateUpto"] = row["BalanceDateUpto"];
                     newRow["BalanceUnits"] = row["BalanceUnits"];
                     newRow["BalanceUnitsTransaction"] = row["BalanceUnitsTransaction"];
-                    transactionDistinctFundsTable.Rows.Add(newRow);
+                    tranInwardsTable.Rows.Add(newRow);
                 }
-                return transactionDistinctFundsTable;
+                return tranInwardsTable;
             }
             catch
             {
@@ -616,20 +616,20 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private int CalculateUnitsAgeDays(DateTime inwardDate, DateTime startDate, int trailDays)
         {
-            int units = 0;
+            int unitsAgeDays = 0;
             TimeSpan ts = startDate - inwardDate;
 
             try
             {
                 if (inwardDate <= startDate)
                 {
-                    units = ts.Days + trailDays;
+                    unitsAgeDays = ts.Days + trailDays;
                 }
                 else
                 {
-                    units = trailDays;
+                    unitsAgeDays = trailDays;
                 }
-                return units;
+                return unitsAgeDays;
             }
             catch
             {
