@@ -308,13 +308,13 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 if (fupDate.Equals(commDate))
                     return 1;
 
-                int dif;
-                dif = (fupDate.Year - commDate.Year) * 12 + fupDate.Month - commDate.Month;
+                int months;
+                months = (fupDate.Year - commDate.Year) * 12 + fupDate.Month - commDate.Month;
                 if (commDate.Day > fupDate.Day)
                 {
-                    dif--;
+                    months--;
                 }
-                polyYear = dif / 12;
+                polyYear = months / 12;
                 polyYear++;
 
                 return polyYear;

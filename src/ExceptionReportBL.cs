@@ -66,11 +66,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory iDS;
+            MFREOfficeDALFactory dalFactory;
             try
             {
-                iDS = new MFREOfficeDALFactory(dataLibrary);
-                return iDS.GetMFREOfficeDAL(REOffice.EXCEPTIONREPORT);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.EXCEPTIONREPORT);
             }
             catch
             {
@@ -78,7 +78,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                iDS = null;
+                dalFactory = null;
             }
         }
         #endregion  

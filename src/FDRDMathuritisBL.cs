@@ -64,11 +64,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory iDS;
+            MFREOfficeDALFactory dalFactory;
             try
             {
-                iDS = new MFREOfficeDALFactory(dataLibrary);
-                return iDS.GetMFREOfficeDAL(REOffice.FDRD_MATHURITIS);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.FDRD_MATHURITIS);
             }
             catch
             {
@@ -76,7 +76,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                iDS = null;
+                dalFactory = null;
             }
         }
         #endregion  

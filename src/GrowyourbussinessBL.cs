@@ -62,11 +62,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory iDS;
+            MFREOfficeDALFactory dalFactory;
             try
             {
-                iDS = new MFREOfficeDALFactory(dataLibrary);
-                return iDS.GetMFREOfficeDAL(REOffice.GROWYOURBUSSINESS);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.GROWYOURBUSSINESS);
             }
             catch
             {
@@ -74,7 +74,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                iDS = null;
+                dalFactory = null;
             }
         }
         #endregion  

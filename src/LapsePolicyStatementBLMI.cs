@@ -49,7 +49,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataSet ds = null;
             DataTable transDataTable = null;
             double modePrem = 0;
-            int value = 0;
+            int unpaidPrems = 0;
 
             try
             {
@@ -90,19 +90,19 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             // policy's own due day after one cut short in a shorter month. A mode
                             // step of 0 ("S") or an unknown mode has no later due date, so that
                             // policy's one installment ends the count.
-                            fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
-                            value++;
+                            fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (unpaidPrems + 1));
+                            unpaidPrems++;
                             if (GetModeDiviFact(Convert.ToString(row["Payment"])) == 0)
                             {
                                 break;
                             }
 
                         }
-                        row["UnpaidPrems"] = value;
+                        row["UnpaidPrems"] = unpaidPrems;
                         row["TotalPremium"] = modePrem;
                         // The counters are reset for each policy so totals do not carry over to
                         // the next row.
-                        value = 0;
+                        unpaidPrems = 0;
                         modePrem = 0;
 
                     }

@@ -51,7 +51,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataSet ds = null;
             DataTable transDataTable = null;
             double modePrem = 0;
-            int value = 0;
+            int unpaidPrems = 0;
             try
             {
                 CreateDALInstance();
@@ -62,8 +62,8 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     DateTime fromDate = DateTime.MinValue;
                     // The window limits are taken from the parameters as whole days, so they
                     // compare evenly with the truncated due dates.
-                    DateTime todate = Convert.ToDateTime(Convert.ToDateTime(parameters.Item("StartDate").Value).ToString("dd/MMM/yyyy"));
-                    DateTime premEndDate = Convert.ToDateTime(Convert.ToDateTime(parameters.Item("EndDate").Value).ToString("dd/MMM/yyyy"));
+                    DateTime startDate = Convert.ToDateTime(Convert.ToDateTime(parameters.Item("StartDate").Value).ToString("dd/MMM/yyyy"));
+                    DateTime endDate = Convert.ToDateTime(Convert.ToDateTime(parameters.Item("EndDate").Value).ToString("dd/MMM/yyyy"));
                     foreach (DataRow row in ds.Tables["REPremOutstandingData"].Rows)
                     {
                         fromDate = Convert.ToDateTime(Convert.ToDateTime
@@ -74,7 +74,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                         // A first due date before StartDate stops the loop at once, so that policy
                         // shows 0 unpaid installments. Counting runs only while the date stays
                         // inside both the window and the premium term.
-                        while (fromDate >= todate && fromDate <= premEndDate && fromDate < Convert.ToDateTime(Convert.ToDateTime
+                        while (fromDate >= startDate && fromDate <= endDate && fromDate < Convert.ToDateTime(Convert.ToDateTime
                             (row["PremEndDate"]).ToString("dd/MMM/yyyy")))
                         {
                             if (row["Application"].ToString() == "MI")
@@ -94,16 +94,16 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                             // policy's own due day after one cut short in a shorter month. A 0 step
                             // ("S" or an unknown mode) has no later due date, so that policy's one
                             // installment ends the count.
-                            fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (value + 1));
-                            value++;
+                            fromDate = commDate.AddMonths(dueMonths + GetModeDiviFact(Convert.ToString(row["Payment"])) * (unpaidPrems + 1));
+                            unpaidPrems++;
                             if (GetModeDiviFact(Convert.ToString(row["Payment"])) == 0)
                             {
                                 break;
                             }
                         }
-                        row["UnpaidPrems"] = value;
+                        row["UnpaidPrems"] = unpaidPrems;
                         row["TotalPremium"] = modePrem;
-                        value = 0;
+                        unpaidPrems = 0;
                         modePrem = 0;
                     }
                 }

@@ -65,11 +65,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory iDS;
+            MFREOfficeDALFactory dalFactory;
             try
             {
-                iDS = new MFREOfficeDALFactory(dataLibrary);
-                return iDS.GetMFREOfficeDAL(REOffice.RDINSTALLMENTDUE);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.RDINSTALLMENTDUE);
             }
             catch
             {
@@ -77,7 +77,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                iDS = null;
+                dalFactory = null;
             }
         }
         #endregion  

@@ -28,13 +28,13 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             DataMember dataMember = new DataMember();
             DataMembers dataMembers = new DataMembers();
             DataSet dataSource = null;
-            IProcessReportData reportDataBO = null;
+            IProcessReportData iProcessReportData = null;
 
 
             try
             {
-                reportDataBO = CreateDALInstance();
-                dataSource = reportDataBO.ProcessReportData(parameters);
+                iProcessReportData = CreateDALInstance();
+                dataSource = iProcessReportData.ProcessReportData(parameters);
 
                 // Looking the table up by name expects the data layer to return a table called
                 // REReversalTransactionTable. If that table is missing, this line throws a null
@@ -58,7 +58,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                 {
                     dataSource.Dispose();
                 }
-                reportDataBO = null;
+                iProcessReportData = null;
             }
 
             return dataMembers;
@@ -69,11 +69,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// </summary>
         private Bralerio.Shared.Report.IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory objDAL = null;
+            MFREOfficeDALFactory dalFactory = null;
             try
             {
-                objDAL = new MFREOfficeDALFactory(dataLibrary);
-                return objDAL.GetMFREOfficeDAL(Bralerio.Shared.VMGold.MF.REOffice.ReversalTransaction);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(Bralerio.Shared.VMGold.MF.REOffice.ReversalTransaction);
             }
             catch
             {
@@ -81,7 +81,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                objDAL = null;
+                dalFactory = null;
             }
         }
     }

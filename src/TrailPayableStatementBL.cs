@@ -45,11 +45,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         #region CreateDALInstance
         private IProcessReportDataEx CreateDALInstance()
         {
-            MFREOfficeDALFactory objectDAL = null;
+            MFREOfficeDALFactory dalFactory = null;
             try
             {
-                objectDAL = new MFREOfficeDALFactory(dataLibrary);
-                return objectDAL.GetMFREOfficeDALEx(REOffice.TrailPayableStatementDAL);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDALEx(REOffice.TrailPayableStatementDAL);
             }
             catch
             {
@@ -57,7 +57,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                objectDAL = null;
+                dalFactory = null;
             }
         }
         #endregion

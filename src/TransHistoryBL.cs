@@ -83,11 +83,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
 		/// <returns></returns>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory objectDAL = null;
+            MFREOfficeDALFactory dalFactory = null;
             try
             {
-                objectDAL = new MFREOfficeDALFactory(dataLibrary);
-                return objectDAL.GetMFREOfficeDAL(REOffice.TransHistoryDAL);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.TransHistoryDAL);
             }
             catch
             {
@@ -95,7 +95,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                objectDAL = null;
+                dalFactory = null;
             }
         }
 		#endregion

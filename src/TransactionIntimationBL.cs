@@ -84,11 +84,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// <returns></returns>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory objectDAL = null;
+            MFREOfficeDALFactory dalFactory = null;
             try
             {
-                objectDAL = new MFREOfficeDALFactory(dataLibrary);
-                return objectDAL.GetMFREOfficeDAL(REOffice.TransactionIntimationDAL);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.TransactionIntimationDAL);
             }
             catch
             {
@@ -96,7 +96,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                objectDAL = null;
+                dalFactory = null;
             }
         }
         #endregion

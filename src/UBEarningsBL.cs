@@ -39,11 +39,11 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
         /// <returns></returns>
         private IProcessReportData CreateDALInstance()
         {
-            MFREOfficeDALFactory objectDAL = null;
+            MFREOfficeDALFactory dalFactory = null;
             try
             {
-                objectDAL = new MFREOfficeDALFactory(dataLibrary);
-                return objectDAL.GetMFREOfficeDAL(REOffice.UBEarningsDAL);
+                dalFactory = new MFREOfficeDALFactory(dataLibrary);
+                return dalFactory.GetMFREOfficeDAL(REOffice.UBEarningsDAL);
             }
             catch
             {
@@ -51,7 +51,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             }
             finally
             {
-                objectDAL = null;
+                dalFactory = null;
             }
         }
         #endregion

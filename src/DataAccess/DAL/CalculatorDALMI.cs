@@ -31,10 +31,10 @@ namespace Bralerio.Shared.VMGold.MF.DataAccess
         /// <summary>
         /// The age in whole years on asOnDate by the age rule of product prodID: the age last
         /// birthday, or, where the product takes the age nearest birthday, one more from six months
-        /// past the last birthday. The flag true asks for the age last birthday whatever the
-        /// product's rule (the commission statement passes false).
+        /// past the last birthday. isAgeLastBirthday true asks for the age last birthday whatever
+        /// the product's rule (the commission statement passes false).
         /// </summary>
-        public int GetAge(int prodID, bool flag, DateTime asOnDate, DateTime birthDate)
+        public int GetAge(int prodID, bool isAgeLastBirthday, DateTime asOnDate, DateTime birthDate)
         {
             int age = 0;
             ProcessParameters parameters = null;
@@ -46,7 +46,7 @@ namespace Bralerio.Shared.VMGold.MF.DataAccess
                 {
                     age--;
                 }
-                if (!flag)
+                if (!isAgeLastBirthday)
                 {
                     parameters = new ProcessParameters();
                     parameters.Add(new ProcessParameter("ProdID", prodID));

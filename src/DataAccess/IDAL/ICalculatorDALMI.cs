@@ -7,6 +7,6 @@ namespace Bralerio.AppServices.DataAccess.IDAL.VMGold.MF
     /// </summary>
     public interface ICalculatorDALMI
     {
-        int GetAge(int prodID, bool flag, DateTime asOnDate, DateTime birthDate);
+        int GetAge(int prodID, bool isAgeLastBirthday, DateTime asOnDate, DateTime birthDate);
     }
 }
