@@ -40,7 +40,7 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
             IProcessReportData iProcessReportData = null;
             DataSet dataSet = null;
             DataTable dataTable = null;
-            int countAUM,totalCount=0;
+            int countAUM,rowIndex=0;
             decimal currentAum = 0.00m;
             decimal nextAum = 0.00m;
             try
@@ -58,28 +58,28 @@ namespace Bralerio.AppServices.BusinessLogic.VMGold.MF
                     countAUM = dataTable.Rows.Count;
                     foreach (DataRow rowAUM in dataTable.Rows)
                     {
-                        if (totalCount < countAUM)
+                        if (rowIndex < countAUM)
                         {
                             // A null AUM counts as zero, both for this row and when it is compared
                             // with the next one.
                             currentAum = (rowAUM["AUM"] == System.DBNull.Value ? 0.00m : Convert.ToDecimal(rowAUM["AUM"]));
-                            if (totalCount < dataTable.Rows.Count - 1)
+                            if (rowIndex < dataTable.Rows.Count - 1)
                             {
-                                nextAum = (dataTable.Rows[totalCount + 1]["AUM"] == System.DBNull.Value ? 0.00m : Convert.ToDecimal(dataTable.Rows[totalCount + 1]["AUM"]));
+                                nextAum = (dataTable.Rows[rowIndex + 1]["AUM"] == System.DBNull.Value ? 0.00m : Convert.ToDecimal(dataTable.Rows[rowIndex + 1]["AUM"]));
                                 if (nextAum < currentAum)
                                 {
-                                    dataTable.Rows[totalCount]["Trend"] = 1;
+                                    dataTable.Rows[rowIndex]["Trend"] = 1;
                                 }
                                 else if (nextAum > currentAum)
                                 {
-                                    dataTable.Rows[totalCount]["Trend"] = 0;
+                                    dataTable.Rows[rowIndex]["Trend"] = 0;
                                 }
                             }
                         }
                         // Converts to crores by dividing by ten million and rounding to two
                         // places, for example 123456789 becomes 12.35.
                         rowAUM["AUMInCr"] = Math.Round((currentAum / 10000000), 2);
-                        totalCount++;
+                        rowIndex++;
                     }
 
 
